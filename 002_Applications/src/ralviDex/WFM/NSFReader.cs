@@ -1,0 +1,101 @@
+using System;
+using Domino;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+using TORTEZA.SysMessagingItems;
+using TORTEZA.MailExaminerCommon;
+using CHILKATMAILLib;
+using SysToolsInternalLib;
+using CheckLDAP;
+using Reader;
+using log4net;
+using Reader2;
+using ICSWriter;
+
+
+
+namespace TORTEZA.NSFReader
+{
+    public partial class NSFReader
+    {
+
+        #region GET STRUCTURE
+
+
+        public partial struct StructTimeZone
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void getoffset()
+            {
+                try
+                {
+                    if (string.IsNullOrEmpty(this.f_strdisplayname) == false)
+                    {
+                        if (this.f_strdisplayname.Contains("+") || this.f_strdisplayname.Contains("-"))
+                        {
+                            String[] delim = { "(", "GMT", ")" };
+                            String[] dispname = f_strdisplayname.Split(delim, StringSplitOptions.RemoveEmptyEntries);
+
+                            this.f_strofsetname = dispname[0].ToString();
+
+                            f_strofsetname.IndexOf(':');
+
+                            char[] split1 = { '+', '-' };
+                            int index = f_strdisplayname.IndexOfAny(split1);
+
+                            this.f_stroffsetsign = f_strdisplayname[index].ToString();
+                            String[] splitter = { ")" };
+                            String[] tmp = f_strdisplayname.Split(splitter, StringSplitOptions.RemoveEmptyEntries);
+                            char[] split = { '+', '-' };
+                            String[] dispname1 = tmp[0].Split(split);
+                            String tmp1 = dispname1[dispname1.Length - 1];
+                            char[] tmp3 = { ':' };
+                            String[] dispname2 = tmp1.Split(tmp3);
+
+
+                            this.f_strofsetname = this.f_stroffsetsign + dispname2[0] + dispname2[1];
+                            // Do offset caltulations
+                            if (!string.IsNullOrEmpty(dispname2[0]) && !string.IsNullOrEmpty(dispname2[1]))
+                            {
+                                this.f_inthroffset = Convert.ToInt32(dispname2[0]);
+                                this.f_intminoffset = Convert.ToInt32(dispname2[1]);
+                            }
+                        }
+                        else
+                        {
+                            //// default GMT 0000
+                            this.f_inthroffset = 0;
+                            this.f_intminoffset = 0;
+                            this.f_strofsetname = "0000";
+                        }
+                    }
+                    else
+                    {
+                        m_objLogFile.LogDebug("display name is null in getoffset");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    m_objLogFile.LogError("struct StructTimeZone ->", "getoffset() :", ex);
+                }
+            }
+        }
+        #endregion
+
+        #region DELEGATES
+
+        public delegate void GetPercent(int p_obj);
+
+        public delegate void NSFCalendarFound(object p_obj);
+        public delegate void NSFContactFound(object p_obj);
+        public delegate void NSFDistListFound(object p_obj);
+        public delegate void NSFEmailFound(object p_obj);
+        public delegate void NSFJournalFound(object p_obj);
+        public delegate void NSFTaskFound(object p_obj);
+        public delegate void AttachmentFound(TORTEZA.SysMessagingItems.Attachment p_obj);
+        public delegate void FolderCompletion(ClsFolderCompletion p_obj);
+
+        #endregion
+    }
+
+}
