@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using TORTEZA.Reader.Reader2;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.Reader;
-using Logger;
+using TORTEZA.Logger;
 
 using Domino;
 

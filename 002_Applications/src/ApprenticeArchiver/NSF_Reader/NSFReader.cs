@@ -5,20 +5,11 @@ using Domino;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
-using TORTEZA.CheckAttachment;
-using TORTEZA.SysCore.Common;
-using TORTEZA.MailCore;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.SysMessagingHelper;
 using TORTEZA.MailExaminerCommon;
-using TORTEZA.Setup;
 using TORTEZA.ICSWriter;
 using System.Reflection;
-using TORTEZA.SetSMTPFormat;
 
-using Common = TORTEZA.SysCore.Common;
-using TORTEZA.SysCore.Help;
-using TORTEZA.SysCore.Caching;
 
 using TORTEZA.MessagingHelper;
 

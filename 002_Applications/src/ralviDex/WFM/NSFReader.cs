@@ -4,13 +4,9 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MailExaminerCommon;
-using CHILKATMAILLib;
 using SysToolsInternalLib;
 using CheckLDAP;
-using Reader;
 using log4net;
-using Reader2;
-using ICSWriter;
 
 
 

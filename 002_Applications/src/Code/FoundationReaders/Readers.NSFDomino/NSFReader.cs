@@ -1,6 +1,5 @@
 using System;
 using TORTEZA.MailExaminerCommon;
-using PrinoVexInternalLib;
 using Domino;
 
 using System.Collections;
@@ -179,7 +178,7 @@ namespace TORTEZA.NSFReader
             AttachFilterOptions objAttachOptions = null;
 
 
-            PrinoVexInternalLib.LotusNotesReaderClass objLotusNotesReader = null;
+            SysToolsInternalLib.LotusNotesReaderClass objLotusNotesReader = null;
             try
             {
 
@@ -220,7 +219,7 @@ namespace TORTEZA.NSFReader
                     m_folderCount = objNotesFolder.AllEntries.Count;
                     iFolderCnt = m_folderCount;
                     m_objLogFile.LogError(CLASS_NAME, m, strFolderPath + " : " + m_folderCount);
-                    objLotusNotesReader = new PrinoVexInternalLib.LotusNotesReaderClass();
+                    objLotusNotesReader = new SysToolsInternalLib.LotusNotesReaderClass();
                     if(m_ISDominoServer)
                         objLotusNotesReader.Initialize(m_strDominoServerName, m_strNSFName, m_strDominoClientPassword);
                     else

@@ -16,7 +16,7 @@ namespace TORTEZA.NSFReader
         internal const string FOLDER_PATH_SEP = @"\";
         
         #region "Notes Parameters"
-        static public Logger.ExceptionLogger m_objLogFile;
+        static public Logger.ExceptionLogger m_objLogFile = new Logger.ExceptionLogger("NsfReader Class");
         public string CLASS_NAME = "NsfReader Class -> ";
 
         static public Domino.NotesSession m_lotesNotesSession;
@@ -103,15 +103,6 @@ namespace TORTEZA.NSFReader
         }
 
         //Event Handlers
-        public delegate void NSFCalendarFound(object sender, NSFCalendarFoundEventArgs e);
-        public delegate void NSFContactFound(object sender, NSFContactFoundEventArgs e);
-        public delegate void NSFDistListFound(object sender, NSFDistListFoundEventArgs e);
-        public delegate void NSFTaskFound(object sender, NSFTaskFoundEventArgs e);
-        public delegate void NSFEmailFound(object sender, NSFEmailFoundEventArgs e);
-        public delegate void NSFJournalFound(object sender, NSFJournalFoundEventArgs e);
-        public delegate void GetPercent(object sender, GetPercentArgs pVal);
-        public delegate void AttachmentFound(object sender, AttachmentFoundEventArgs pVal);
-        public delegate void FolderCompletion(object sender, FolderCompletionArgs pVal);
         private Dictionary<string, ArrayList> data_header = new Dictionary<string, ArrayList>();
         private object m_LockObject = new object();
         #endregion

@@ -10,7 +10,6 @@ using Domino;
 using System.Reflection;
 using log4net;
 using System.Collections.Concurrent;
-using Reader2;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.ICSWriter;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Domino;
-using Logger;
 using TORTEZA.SysMessagingItems;
 using System.Security.Cryptography;
 #endregion

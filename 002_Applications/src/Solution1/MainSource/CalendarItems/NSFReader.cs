@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using Domino;
-using Logger;
 using System.Xml.Serialization;
 using CheckLDAP;
-using MessagingHelper;
 using System.Collections;
 using System.Windows.Forms;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Domino ;
 using System.Runtime.CompilerServices ;
 using TORTEZA.Logger;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.Reader2;
 
 namespace TORTEZA.NSFReader
 {

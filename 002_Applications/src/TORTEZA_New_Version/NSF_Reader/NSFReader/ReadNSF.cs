@@ -1670,11 +1670,11 @@ namespace TORTEZA.NSFReader
                     {
                         MailItem objMailItem = m_FolderObjDict[strFolderId];
                         Folder fldObj = objMailItem.FolderObj;
-                        string strFolderTagPath = fldObj.m_folderPath;
+                        string strFolderTagPath = GetKeyFromDictonary(p_objFolderID) ?? fldObj.m_folderPath;
                         Dictionary<string, MailItem> mailitemdic = new Dictionary<string, MailItem>();
                         if (!m_IsAdvancedScan)
                         {
-                            m_objNsfReader.GetFolderItems(p_objFolderID, null, m_Mode, strFolderTagPath, ref mailitemdic, null);
+                            retCount = m_objNsfReader.GetFolderItems(p_objFolderID, SetFilter(null), m_Mode, strFolderTagPath, ref mailitemdic, null);
                         }
                         else
                         {
@@ -1974,11 +1974,11 @@ namespace TORTEZA.NSFReader
             try
             {
                 
-                if (p_objFilter.bExcludeDelItem && p_objFolderId.m_strFolderID == "($Trash)")
+                if (p_objFilter.bExcludeDelItem && GetKeyFromDictonary(p_objFolderId) == "($Trash)")
                 {
                     isExclude = true;
                 }
-                if (p_objFilter.bExcludeSentItem && p_objFolderId.m_strFolderID == "($Sent)")
+                if (p_objFilter.bExcludeSentItem && GetKeyFromDictonary(p_objFolderId) == "($Sent)")
                 {
                     isExclude = true;
                 }

@@ -12,7 +12,6 @@ using TORTEZA.SysMessagingItems;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.Reader;
 using TORTEZA.ICSWriter;
-using TORTEZA.Reader2;
 
 using Domino;
 using CHILKATMAILLib2;

@@ -7,8 +7,6 @@ using TORTEZA.Logger;
 using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 using System.Security.Principal;
-using Interop.SysToolsInternalLib;
-using TORTEZA.CheckLDAP;
 
 #region NotesReaderNSFReadermespace
 namespace TORTEZA.NSFReader
@@ -154,6 +152,59 @@ namespace TORTEZA.NSFReader
                 m_objLogFile.LogError(CLASS_NAME, strMethodName + " [Main Method] :", ex);
             }
             return objDListItm;
+        }
+
+        /// <summary>
+        /// Method to build contact table from a Person document.
+        /// </summary>
+        /// <param name="p_objContactDoc"> NotesDocument Data type.</param>
+        /// <param name="p_strAttachPath"> String Data type.</param>
+        /// <param name="p_objFolderId"> TORTEZA.SysMessagingItems.FolderID Data type</param>
+        /// <param name="p_objMode"> TORTEZA.MailExaminerCommon.Mode Data type</param>
+        /// <returns>TORTEZA.SysMessagingItems.ContactItem</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private ContactItem addContactTableData(NotesDocument p_objContactDoc, string p_strAttachPath, FolderID p_objFolderId, TORTEZA.MailExaminerCommon.Mode p_objMode)
+        {
+            string strMethodName = "addContactTableData";
+            ContactItem objContact = new ContactItem();
+            try
+            {
+                objContact.Contact_ID = new ContactID();
+                objContact.Contact_ID.m_objFolderID = p_objFolderId;
+                objContact.Contact_ID.strContactID = p_objContactDoc.NoteID;
+                objContact.FolderPath = p_objContactDoc.ParentDatabase.FileName + "\\" + p_objContactDoc.ParentView.Name;
+
+                objContact.FullName = (readAttribute(p_objContactDoc, "FirstName") + " " + readAttribute(p_objContactDoc, "LastName")).Trim();
+                if (objContact.FullName == "")
+                {
+                    objContact.FullName = getFormattedID(readAttribute(p_objContactDoc, "FullName"));
+                }
+                objContact.Email1Address = m_objSetSMTPFormat.checkLDAPAddress(getFormattedID(readAttribute(p_objContactDoc, "MailAddress")));
+                objContact.CompanyName = readAttribute(p_objContactDoc, "CompanyName");
+                objContact.JobTitle = readAttribute(p_objContactDoc, "JobTitle");
+                objContact.Location = readAttribute(p_objContactDoc, "Location");
+                objContact.BusinessTelephoneNumber = readAttribute(p_objContactDoc, "OfficePhoneNumber");
+                objContact.BusinessFaxNumber = readAttribute(p_objContactDoc, "OfficeFAXPhoneNumber");
+                objContact.MobileTelephoneNumber = readAttribute(p_objContactDoc, "CellPhoneNumber");
+                objContact.HomeTelephoneNumber = readAttribute(p_objContactDoc, "PhoneNumber");
+                ArrayList lstAddress = new ArrayList();
+                foreach (string strKey in new string[] { "OfficeStreetAddress", "OfficeCity", "OfficeState", "OfficeZIP", "OfficeCountry" })
+                {
+                    string strPart = readAttribute(p_objContactDoc, strKey);
+                    if (strPart != "")
+                    {
+                        lstAddress.Add(strPart);
+                    }
+                }
+                objContact.BusinessAddress = string.Join(", ", (string[])lstAddress.ToArray(typeof(string)));
+                objContact.Categories = string.Join(";", Array.ConvertAll((object[])p_objContactDoc.GetItemValue("Categories"), objCat => objCat as string ?? "")).Trim(';');
+                objContact.Birthday = readDates(p_objContactDoc, "Birthday");
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.LogError(CLASS_NAME, strMethodName + " [Main Method] :", ex);
+            }
+            return objContact;
         }
 
         /// <summary>

@@ -1,13 +1,10 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Reader2; 
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 using System.Collections;
 using CHILKATMAILLib2;
-using MessagingHelper;
-using TORTEZA.Common;
 using CheckLDAP;
 namespace TORTEZA.NSFReader
 {
