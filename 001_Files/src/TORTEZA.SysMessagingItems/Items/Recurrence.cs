@@ -1,0 +1,72 @@
+// Recurrence of an appointment and its daily, weekly, monthly, yearly and custom patterns.
+using System;
+
+namespace TORTEZA.SysMessagingItems
+{
+    [Serializable]
+    public class Recurrence
+    {
+        public RecType m_RecurrencePattern;
+        /// <summary>Same value as m_RecurrencePattern</summary>
+        public RecType RecurrencePattern { get { return m_RecurrencePattern; } set { m_RecurrencePattern = value; } }
+        public string RecurreneType { get; set; }
+        public string RepeatDates { get; set; }
+        public MoveRecurrence MoveRecurrence { get; set; }
+        public DateTime RecurrenceStartDate { get; set; }
+        public DateTime RecurrenceEndDate { get; set; }
+        public int Duration { get; set; }
+        public Daily DailyRecurrence { get; set; }
+        public Weekly WeeklyRecurrence { get; set; }
+        public Monthly MonthlyRecurrence { get; set; }
+        public Yearly YearlyRecurrence { get; set; }
+        public Custom CustomRecurrence { get; set; }
+    }
+
+    /// <summary>Interval and range shared by the daily, weekly, monthly and yearly patterns</summary>
+    [Serializable]
+    public abstract class RecurrenceRange
+    {
+        public int Interval { get; set; }
+        public int Occurrence { get; set; }
+        public string RepeatforUnit { get; set; }
+        public bool NoEndDate { get; set; }
+        public bool EndAfter { get; set; }
+        public bool EndBy { get; set; }
+    }
+
+    [Serializable]
+    public class Daily : RecurrenceRange
+    {
+    }
+
+    [Serializable]
+    public class Weekly : RecurrenceRange
+    {
+        public string WeekDays { get; set; }
+    }
+
+    [Serializable]
+    public class Monthly : RecurrenceRange
+    {
+        public RecSubType RecSubType { get; set; }
+        public string DayOfMonth { get; set; }
+        public string Week_Day { get; set; }
+        public int Week { get; set; }
+    }
+
+    [Serializable]
+    public class Yearly : RecurrenceRange
+    {
+        public RecSubType RecSubType { get; set; }
+        public Months MonthOfYearEnum { get; set; }
+        public string DayOfMonth { get; set; }
+    }
+
+    [Serializable]
+    public class Custom
+    {
+        public string RepeatStartDates { get; set; }
+        public string RepeatEndDates { get; set; }
+        public int Duration { get; set; }
+    }
+}
