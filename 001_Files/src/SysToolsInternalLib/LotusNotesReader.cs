@@ -1,0 +1,161 @@
+// SysToolsInternalLib: the Lotus Notes helper of the mail job's HTML path. It opens a database through a Notes session,
+// writes a note as an EML file (headers, plain body and $FILE attachments) and reports whether a note is read.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Domino;
+using MimeKit;
+
+namespace SysToolsInternalLib
+{
+    public interface LotusNotesReader
+    {
+        void Initialize(string server, string nsfPath, string password);
+        string TempFolderPath { get; set; }
+        string EmlPath { get; }
+        string ErrorMsg { get; }
+        void AddBodyNAttachments(int noteId);
+        void GetUnReadStatus(int noteId, ref short status);
+        void CloseDBConnection();
+    }
+
+    public class LotusNotesReaderClass : LotusNotesReader
+    {
+        private NotesSession m_objSession;
+        private NotesDatabase m_objDatabase;
+
+        public string TempFolderPath { get; set; }
+        /// <summary>The EML file written by the last AddBodyNAttachments; null if it failed.</summary>
+        public string EmlPath { get; private set; }
+        /// <summary>Why the last AddBodyNAttachments failed; null if it succeeded.</summary>
+        public string ErrorMsg { get; private set; }
+
+        /// <summary>Opens database nsfPath on server (local if null) in a Notes session.</summary>
+        public void Initialize(string server, string nsfPath, string password)
+        {
+            m_objSession = new NotesSessionClass();
+            m_objSession.Initialize(password);
+            m_objDatabase = m_objSession.GetDatabase(server ?? "", nsfPath, false);
+        }
+
+        /// <summary>Writes note noteId as an EML file into TempFolderPath (EmlPath), or sets ErrorMsg.</summary>
+        public void AddBodyNAttachments(int noteId)
+        {
+            EmlPath = null;
+            ErrorMsg = null;
+            List<string> l_lstExtracted = new List<string>();
+            try
+            {
+                NotesDocument l_objDoc = m_objDatabase.GetDocumentByID(noteId.ToString("X"));
+                if (l_objDoc == null)
+                {
+                    ErrorMsg = "Note " + noteId.ToString("X") + " not found";
+                    return;
+                }
+                MimeMessage l_objMessage = new MimeMessage();
+                l_objMessage.From.AddRange(GetAddresses(l_objDoc, "From", "INetFrom"));
+                l_objMessage.To.AddRange(GetAddresses(l_objDoc, "SendTo", "InetSendTo"));
+                l_objMessage.Cc.AddRange(GetAddresses(l_objDoc, "CopyTo", "InetCopyTo"));
+                l_objMessage.Bcc.AddRange(GetAddresses(l_objDoc, "BlindCopyTo", "InetBlindCopyTo"));
+                l_objMessage.Subject = GetText(l_objDoc, "Subject");
+                object l_objDate = l_objDoc.GetItemValue("PostedDate")[0];
+                if (!(l_objDate is DateTime))
+                {
+                    l_objDate = l_objDoc.GetItemValue("DeliveredDate")[0];
+                }
+                l_objMessage.Date = new DateTimeOffset(l_objDate is DateTime ? (DateTime)l_objDate : l_objDoc.Created);
+                string l_strMessageID = GetText(l_objDoc, "$MessageID").Trim().TrimStart('<').TrimEnd('>');
+                if (l_strMessageID.Length > 0)
+                {
+                    l_objMessage.MessageId = l_strMessageID;
+                }
+
+                BodyBuilder l_objBody = new BodyBuilder();
+                l_objBody.TextBody = GetText(l_objDoc, "Body");
+                Directory.CreateDirectory(TempFolderPath);
+                foreach (NotesItem l_objItem in (object[])l_objDoc.Items)
+                {
+                    if (!string.Equals(l_objItem.Name, "$FILE", StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    foreach (object l_objName in (object[])l_objItem.Values)
+                    {
+                        NotesEmbeddedObject l_objFile = l_objDoc.GetAttachment(l_objName as string);
+                        if (l_objFile == null)
+                        {
+                            continue;
+                        }
+                        string l_strFile = Path.Combine(TempFolderPath, Guid.NewGuid().ToString("N") + ".tmp");
+                        l_lstExtracted.Add(l_strFile);
+                        l_objFile.ExtractFile(l_strFile);
+                        l_objBody.Attachments.Add(l_objFile.Name, File.ReadAllBytes(l_strFile));
+                    }
+                }
+                l_objMessage.Body = l_objBody.ToMessageBody();
+
+                string l_strEmlPath = Path.Combine(TempFolderPath, noteId.ToString("X") + "_" + Guid.NewGuid().ToString("N") + ".eml");
+                l_objMessage.WriteTo(l_strEmlPath);
+                EmlPath = l_strEmlPath;
+            }
+            catch (Exception ex)
+            {
+                ErrorMsg = "AddBodyNAttachments(" + noteId.ToString("X") + "): " + ex.Message;
+            }
+            finally
+            {
+                foreach (string l_strFile in l_lstExtracted)
+                {
+                    if (File.Exists(l_strFile))
+                    {
+                        File.Delete(l_strFile);
+                    }
+                }
+            }
+        }
+
+        /// <summary>status 1 when note noteId is read, 0 when unread.</summary>
+        public void GetUnReadStatus(int noteId, ref short status)
+        {
+            status = (short)(m_objDatabase.GetDocumentByID(noteId.ToString("X")).Read() ? 1 : 0);
+        }
+
+        public void CloseDBConnection()
+        {
+            m_objDatabase = null;
+            m_objSession = null;
+        }
+
+        private static string GetText(NotesDocument p_objDoc, string p_strItem)
+        {
+            return p_objDoc.GetItemValue(p_strItem)[0] as string ?? "";
+        }
+
+        // Notes keeps a name item and its Internet twin as parallel lists ("." where a name has no Internet address).
+        // Internet addresses are used where there are; a Notes name (CN=John Smith/O=Acme) keeps its common name only.
+        private static List<MailboxAddress> GetAddresses(NotesDocument p_objDoc, string p_strItem, string p_strInetItem)
+        {
+            object[] l_arrNames = p_objDoc.GetItemValue(p_strItem);
+            object[] l_arrInet = p_objDoc.GetItemValue(p_strInetItem);
+            List<MailboxAddress> l_lstAddresses = new List<MailboxAddress>();
+            for (int i = 0; i < Math.Max(l_arrNames.Length, l_arrInet.Length); i++)
+            {
+                string l_strInet = i < l_arrInet.Length ? (l_arrInet[i] as string ?? "").Trim() : "";
+                string l_strName = i < l_arrNames.Length ? (l_arrNames[i] as string ?? "").Trim() : "";
+                MailboxAddress l_objAddress;
+                if ((l_strInet.Contains("@") && MailboxAddress.TryParse(l_strInet, out l_objAddress))
+                    || (l_strName.Contains("@") && MailboxAddress.TryParse(l_strName, out l_objAddress)))
+                {
+                    l_lstAddresses.Add(l_objAddress);
+                }
+                else if (l_strName.Length > 0 && l_strName != ".")
+                {
+                    int l_iStart = l_strName.StartsWith("CN=", StringComparison.OrdinalIgnoreCase) ? 3 : 0;
+                    int l_iEnd = l_strName.IndexOf('/');
+                    l_lstAddresses.Add(new MailboxAddress(l_iEnd > l_iStart ? l_strName.Substring(l_iStart, l_iEnd - l_iStart) : l_strName.Substring(l_iStart), ""));
+                }
+            }
+            return l_lstAddresses;
+        }
+    }
+}
