@@ -21,7 +21,7 @@ namespace TORTEZA.NSFReader
 
         static public Domino.NotesSession m_lotesNotesSession;
         public Domino.NotesDatabase m_objNotesDB;
-        private Hashtable m_objHashTimeZone = new Hashtable();
+        private Hashtable m_objHashTimeZone = new Hashtable(StringComparer.OrdinalIgnoreCase);
         private ArrayList m_objListOfAppt = new ArrayList();
         private ArrayList m_objListOfToDoUNID = new ArrayList();
         private System.Random m_objRandom = new Random();
