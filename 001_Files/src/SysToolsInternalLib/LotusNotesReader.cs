@@ -1,5 +1,5 @@
 // SysToolsInternalLib: the Lotus Notes helper of the mail job's HTML path. It opens a database through a Notes session,
-// writes a note as an EML file (headers, plain body and $FILE attachments) and reports whether a note is read.
+// writes a note's body and $FILE attachments as an EML file and reports whether a note is read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,24 +52,8 @@ namespace SysToolsInternalLib
                     ErrorMsg = "Note " + noteId.ToString("X") + " not found";
                     return;
                 }
+                // the reader's createEml sets the headers (sender, recipients, subject, date, message id) itself
                 MimeMessage l_objMessage = new MimeMessage();
-                l_objMessage.From.AddRange(GetAddresses(l_objDoc, "From", "INetFrom"));
-                l_objMessage.To.AddRange(GetAddresses(l_objDoc, "SendTo", "InetSendTo"));
-                l_objMessage.Cc.AddRange(GetAddresses(l_objDoc, "CopyTo", "InetCopyTo"));
-                l_objMessage.Bcc.AddRange(GetAddresses(l_objDoc, "BlindCopyTo", "InetBlindCopyTo"));
-                l_objMessage.Subject = GetText(l_objDoc, "Subject");
-                object l_objDate = l_objDoc.GetItemValue("PostedDate")[0];
-                if (!(l_objDate is DateTime))
-                {
-                    l_objDate = l_objDoc.GetItemValue("DeliveredDate")[0];
-                }
-                l_objMessage.Date = new DateTimeOffset(l_objDate is DateTime ? (DateTime)l_objDate : l_objDoc.Created);
-                string l_strMessageID = GetText(l_objDoc, "$MessageID").Trim().TrimStart('<').TrimEnd('>');
-                if (l_strMessageID.Length > 0)
-                {
-                    l_objMessage.MessageId = l_strMessageID;
-                }
-
                 BodyBuilder l_objBody = new BodyBuilder();
                 l_objBody.TextBody = GetText(l_objDoc, "Body");
                 Directory.CreateDirectory(TempFolderPath);
@@ -129,33 +113,6 @@ namespace SysToolsInternalLib
         private static string GetText(NotesDocument p_objDoc, string p_strItem)
         {
             return p_objDoc.GetItemValue(p_strItem)[0] as string ?? "";
-        }
-
-        // Notes keeps a name item and its Internet twin as parallel lists ("." where a name has no Internet address).
-        // Internet addresses are used where there are; a Notes name (CN=John Smith/O=Acme) keeps its common name only.
-        private static List<MailboxAddress> GetAddresses(NotesDocument p_objDoc, string p_strItem, string p_strInetItem)
-        {
-            object[] l_arrNames = p_objDoc.GetItemValue(p_strItem);
-            object[] l_arrInet = p_objDoc.GetItemValue(p_strInetItem);
-            List<MailboxAddress> l_lstAddresses = new List<MailboxAddress>();
-            for (int i = 0; i < Math.Max(l_arrNames.Length, l_arrInet.Length); i++)
-            {
-                string l_strInet = i < l_arrInet.Length ? (l_arrInet[i] as string ?? "").Trim() : "";
-                string l_strName = i < l_arrNames.Length ? (l_arrNames[i] as string ?? "").Trim() : "";
-                MailboxAddress l_objAddress;
-                if ((l_strInet.Contains("@") && MailboxAddress.TryParse(l_strInet, out l_objAddress))
-                    || (l_strName.Contains("@") && MailboxAddress.TryParse(l_strName, out l_objAddress)))
-                {
-                    l_lstAddresses.Add(l_objAddress);
-                }
-                else if (l_strName.Length > 0 && l_strName != ".")
-                {
-                    int l_iStart = l_strName.StartsWith("CN=", StringComparison.OrdinalIgnoreCase) ? 3 : 0;
-                    int l_iEnd = l_strName.IndexOf('/');
-                    l_lstAddresses.Add(new MailboxAddress(l_iEnd > l_iStart ? l_strName.Substring(l_iStart, l_iEnd - l_iStart) : l_strName.Substring(l_iStart), ""));
-                }
-            }
-            return l_lstAddresses;
         }
     }
 }
