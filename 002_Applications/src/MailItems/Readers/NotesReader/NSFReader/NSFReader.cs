@@ -476,7 +476,7 @@ namespace TORTEZA.NSFReader
                                                                 p_objFolderId.m_strFolderID,
                                                                 p_objFolderId.m_objMailboxId.m_strMailboxID,
                                                                 p_objMailID.m_strMailID,
-                                                                TORTEZA.SysMessagingItems.IPMClassType.Appointment);
+                                                                TORTEZA.SysMessagingItems.IPMClassType.IPM_Note);
                         }
                         else if (ar_attachment == null || ar_attachment.Count == 0)
                         {
