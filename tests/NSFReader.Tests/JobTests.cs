@@ -73,6 +73,15 @@ namespace NSFReader.Tests
         }
 
         [Fact]
+        public void FolderItems_ThroughTheFirstReaderContract_ReadsTheFolderWithTheDefaultFilter()
+        {
+            Host host = Host.Create(Host.Sample).Scan();
+
+            Assert.Equal(3u, host.Reader.GetFolderItems(host.Folder("Inbox").m_objFolderID));
+            Assert.Equal(3, host.Mails.Count);
+        }
+
+        [Fact]
         public void FolderItems_PlainPath_ReadsMailWithoutTheNotesToEmlReader()
         {
             FilterOption filter = Host.Filter();
