@@ -180,12 +180,14 @@ namespace NSFReader.Tests
         }
 
         [Fact]
-        public void Factory_RefusesAnEmptyKeyAndAMissingSource()
+        public void Factory_RefusesAnEmptyKeyAndAMissingSource_AndLogsTheRefusal()
         {
             NSFFactory factory = new NSFFactory();
             NSFCreateParam param = new NSFCreateParam { m_strSourcePath = Host.Sample, m_strDestinationPath = Host.NewDir(), m_IsDemoVersion = true };
 
             Assert.Null(factory.CreateInstance(param, ""));
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TORTEZA_Logs", "NSFReader.log"));
+            Assert.Contains("NSFFactory Class ->  CreateInstance(): Value cannot be null", log);
             Assert.Throws<ArgumentNullException>(() => factory.CreateInstance(Host.Sample, Host.NewDir(), ""));
             param.m_strSourcePath = Path.Combine(Host.NewDir(), "missing.nsf");
             Assert.Null(factory.CreateInstance(param, Host.Key));
