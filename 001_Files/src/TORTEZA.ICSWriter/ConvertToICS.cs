@@ -88,9 +88,10 @@ namespace TORTEZA.ICSWriter
                     Monthly l_objMonthly = p_objRec.MonthlyRecurrence;
                     l_objRange = l_objMonthly;
                     l_strRule = "FREQ=MONTHLY";
-                    if (l_objMonthly != null && l_objMonthly.RecSubType == RecSubType.WEEKDAY && GetByDay(l_objMonthly.Week_Day, l_objMonthly.Week).Length > 0)
+                    string l_strByDay = l_objMonthly != null && l_objMonthly.RecSubType == RecSubType.WEEKDAY ? GetByDay(l_objMonthly.Week_Day, l_objMonthly.Week) : "";
+                    if (l_strByDay.Length > 0)
                     {
-                        l_strRule += ";BYDAY=" + GetByDay(l_objMonthly.Week_Day, l_objMonthly.Week);
+                        l_strRule += ";BYDAY=" + l_strByDay;
                     }
                     else if (l_objMonthly != null && !string.IsNullOrEmpty(l_objMonthly.DayOfMonth))
                     {
@@ -107,8 +108,7 @@ namespace TORTEZA.ICSWriter
                     }
                     break;
                 default:
-                    string l_strDates = p_objRec.CustomRecurrence == null || string.IsNullOrEmpty(p_objRec.CustomRecurrence.RepeatStartDates)
-                        ? p_objRec.RepeatDates : p_objRec.CustomRecurrence.RepeatStartDates;
+                    string l_strDates = p_objRec.GetCustomDates();
                     List<string> l_lstDates = new List<string>();
                     foreach (string l_strDate in (l_strDates ?? "").Split(','))
                     {
@@ -139,22 +139,10 @@ namespace TORTEZA.ICSWriter
             p_lstLines.Add("RRULE:" + l_strRule);
         }
 
-        // Notes week days (0 = Sunday), as "d" (with p_iWeek) or "week.day", separated by ';' -> "MO,WE" or "2MO,-1FR"
+        // Notes week days -> "MO,WE" or "2MO,-1FR"
         private static string GetByDay(string p_strDays, int p_iWeek)
         {
-            List<string> l_lstDays = new List<string>();
-            foreach (string l_strBlock in (p_strDays ?? "").Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] l_arrParts = l_strBlock.Trim().Split('.');
-                int l_iWeek = p_iWeek;
-                int l_iDay;
-                if ((l_arrParts.Length == 2 && !int.TryParse(l_arrParts[0], out l_iWeek)) || !int.TryParse(l_arrParts[l_arrParts.Length - 1], out l_iDay) || l_iDay < 0 || l_iDay > 6)
-                {
-                    continue;
-                }
-                l_lstDays.Add((l_iWeek != 0 ? l_iWeek.ToString(CultureInfo.InvariantCulture) : "") + m_arrDays[l_iDay]);
-            }
-            return string.Join(",", l_lstDays.ToArray());
+            return string.Join(",", Recurrence.ParseWeekDays(p_strDays, p_iWeek).ConvertAll(d => (d[0] != 0 ? d[0].ToString(CultureInfo.InvariantCulture) : "") + m_arrDays[d[1]]).ToArray());
         }
 
         private static string FormatDate(DateTime p_dtValue, bool p_bDateOnly)

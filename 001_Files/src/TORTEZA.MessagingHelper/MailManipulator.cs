@@ -51,7 +51,7 @@ namespace TORTEZA.MessagingHelper
                 case RecType.Weekly:
                     l_objRange = l_objRec.WeeklyRecurrence;
                     l_objText.Append("every " + GetInterval(l_objRange) + " week(s)");
-                    string l_strDays = l_objRec.WeeklyRecurrence == null ? null : GetDayNames(l_objRec.WeeklyRecurrence.WeekDays);
+                    string l_strDays = l_objRec.WeeklyRecurrence == null ? null : GetWeekDays(l_objRec.WeeklyRecurrence.WeekDays, 0);
                     l_objText.Append(" on " + (string.IsNullOrEmpty(l_strDays) ? l_objRec.RecurrenceStartDate.DayOfWeek.ToString() : l_strDays));
                     break;
                 case RecType.Monthly:
@@ -77,7 +77,7 @@ namespace TORTEZA.MessagingHelper
                                      : CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(l_objRec.RecurrenceStartDate.Month) + " " + l_objRec.RecurrenceStartDate.Day));
                     break;
                 default:
-                    string l_strDates = l_objRec.CustomRecurrence == null || string.IsNullOrEmpty(l_objRec.CustomRecurrence.RepeatStartDates) ? l_objRec.RepeatDates : l_objRec.CustomRecurrence.RepeatStartDates;
+                    string l_strDates = l_objRec.GetCustomDates();
                     l_objText.Append("on " + (l_strDates ?? "").Replace(",", ", "));
                     p_objAppointment.RecurrenceString = l_objText.ToString();
                     return p_objAppointment.RecurrenceString;
@@ -103,42 +103,11 @@ namespace TORTEZA.MessagingHelper
             return p_objRange == null || p_objRange.Interval <= 0 ? 1 : p_objRange.Interval;
         }
 
-        // Notes week day numbers (0 = Sunday) separated by ';' -> "Monday, Wednesday"
-        private static string GetDayNames(string p_strDays)
-        {
-            if (string.IsNullOrEmpty(p_strDays))
-            {
-                return null;
-            }
-            StringBuilder l_objNames = new StringBuilder();
-            foreach (string l_strDay in p_strDays.Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                int l_iDay;
-                if (int.TryParse(l_strDay.Trim(), out l_iDay) && l_iDay >= 0 && l_iDay < 7)
-                {
-                    l_objNames.Append((l_objNames.Length > 0 ? ", " : "") + m_arrWeekDays[l_iDay]);
-                }
-            }
-            return l_objNames.ToString();
-        }
-
-        // "week.day" pairs ("2.1;-1.5") or day numbers with one week number -> "second Monday, last Friday"
+        // Notes week days -> "Monday, Wednesday" or "second Monday, last Friday"
         private static string GetWeekDays(string p_strWeekDays, int p_iWeek)
         {
-            StringBuilder l_objNames = new StringBuilder();
-            foreach (string l_strBlock in p_strWeekDays.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] l_arrParts = l_strBlock.Split('.');
-                int l_iWeek = p_iWeek;
-                int l_iDay;
-                if ((l_arrParts.Length == 2 && !int.TryParse(l_arrParts[0], out l_iWeek)) || !int.TryParse(l_arrParts[l_arrParts.Length - 1], out l_iDay) || l_iDay < 0 || l_iDay > 6)
-                {
-                    continue;
-                }
-                string l_strWeek = l_iWeek < 0 ? "last" : (l_iWeek >= 1 && l_iWeek <= 5 ? m_arrWeeks[l_iWeek - 1] : "");
-                l_objNames.Append((l_objNames.Length > 0 ? ", " : "") + (l_strWeek.Length > 0 ? l_strWeek + " " : "") + m_arrWeekDays[l_iDay]);
-            }
-            return l_objNames.ToString();
+            return string.Join(", ", Recurrence.ParseWeekDays(p_strWeekDays, p_iWeek).ConvertAll(d =>
+                (d[0] < 0 ? "last " : d[0] >= 1 && d[0] <= 5 ? m_arrWeeks[d[0] - 1] + " " : "") + m_arrWeekDays[d[1]]).ToArray());
         }
     }
 }

@@ -1,5 +1,6 @@
 // Recurrence of an appointment and its daily, weekly, monthly, yearly and custom patterns.
 using System;
+using System.Collections.Generic;
 
 namespace TORTEZA.SysMessagingItems
 {
@@ -20,6 +21,30 @@ namespace TORTEZA.SysMessagingItems
         public Monthly MonthlyRecurrence { get; set; }
         public Yearly YearlyRecurrence { get; set; }
         public Custom CustomRecurrence { get; set; }
+
+        /// <summary>The custom pattern's start dates, else RepeatDates (comma-separated)</summary>
+        internal string GetCustomDates()
+        {
+            return CustomRecurrence == null || string.IsNullOrEmpty(CustomRecurrence.RepeatStartDates) ? RepeatDates : CustomRecurrence.RepeatStartDates;
+        }
+
+        /// <summary>Notes week days (0 = Sunday) as "d" (in week p_iWeek) or "week.day", separated by ';' or ',' -> {week, day} pairs</summary>
+        internal static List<int[]> ParseWeekDays(string p_strDays, int p_iWeek)
+        {
+            List<int[]> l_lstDays = new List<int[]>();
+            foreach (string l_strBlock in (p_strDays ?? "").Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] l_arrParts = l_strBlock.Trim().Split('.');
+                int l_iWeek = p_iWeek;
+                int l_iDay;
+                if ((l_arrParts.Length == 2 && !int.TryParse(l_arrParts[0], out l_iWeek)) || !int.TryParse(l_arrParts[l_arrParts.Length - 1], out l_iDay) || l_iDay < 0 || l_iDay > 6)
+                {
+                    continue;
+                }
+                l_lstDays.Add(new int[] { l_iWeek, l_iDay });
+            }
+            return l_lstDays;
+        }
     }
 
     /// <summary>Interval and range shared by the daily, weekly, monthly and yearly patterns</summary>
