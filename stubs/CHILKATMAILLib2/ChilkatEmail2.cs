@@ -236,21 +236,14 @@ namespace CHILKATMAILLib2
         public string GetBcc(int p_iIndex) { return Format(m_objMessage.Bcc.Mailboxes.ElementAtOrDefault(p_iIndex)); }
 
         /// <summary>
-        /// Adds a "To" recipient; the name may be null or already quoted. 0 if MimeKit cannot take the address
+        /// Adds a "To" recipient; the name may be null or already quoted
         /// </summary>
         public int AddTo(string p_strName, string p_strAddress)
         {
             if (string.IsNullOrEmpty(p_strAddress))
                 return 0;
-            try
-            {
-                m_objMessage.To.Add(new MailboxAddress(p_strName == null ? null : MimeUtils.Unquote(p_strName), p_strAddress));
-                return 1;
-            }
-            catch (ParseException)
-            {
-                return 0;
-            }
+            m_objMessage.To.Add(Recipient(p_strName == null ? null : MimeUtils.Unquote(p_strName), p_strAddress));
+            return 1;
         }
 
         public int AddMultipleCC(string p_strAddresses) { return AddMultiple(m_objMessage.Cc, p_strAddresses); }
@@ -311,8 +304,8 @@ namespace CHILKATMAILLib2
         }
 
         /// <summary>
-        /// Adds a comma- (or, as the callers pass them, semicolon-) separated list; the addresses MimeKit can read one by
-        /// one if it cannot read the whole list
+        /// Adds a comma- (or, as the callers pass them, semicolon-) separated list; one by one if MimeKit cannot read the
+        /// whole list
         /// </summary>
         private static int AddMultiple(InternetAddressList p_objList, string p_strAddresses)
         {
@@ -328,15 +321,33 @@ namespace CHILKATMAILLib2
                 MailboxAddress l_objAddress;
                 if (MailboxAddress.TryParse(l_strAddress, out l_objAddress))
                     p_objList.Add(l_objAddress);
+                else if (l_strAddress.Trim().Length > 0)
+                    p_objList.Add(Recipient(null, l_strAddress.Trim()));
             }
-            return 0;
+            return 1;
+        }
+
+        /// <summary>
+        /// A recipient as given: an address MimeKit cannot take (a Notes name) is kept as a quoted local part
+        /// </summary>
+        private static MailboxAddress Recipient(string p_strName, string p_strAddress)
+        {
+            try
+            {
+                return new MailboxAddress(p_strName, p_strAddress);
+            }
+            catch (ParseException)
+            {
+                return new MailboxAddress(p_strName, MimeUtils.Quote(p_strAddress));
+            }
         }
 
         private static string Format(MailboxAddress p_objAddress)
         {
             if (p_objAddress == null)
                 return null;
-            return string.IsNullOrEmpty(p_objAddress.Name) ? p_objAddress.Address : p_objAddress.Name + " <" + p_objAddress.Address + ">";
+            string l_strAddress = p_objAddress.Address.StartsWith("\"") ? MimeUtils.Unquote(p_objAddress.Address) : p_objAddress.Address;
+            return string.IsNullOrEmpty(p_objAddress.Name) || p_objAddress.Name == l_strAddress ? l_strAddress : p_objAddress.Name + " <" + l_strAddress + ">";
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace NSFReader.Tests
         }
 
         [Fact]
-        public void AdvancedScan_ThenFolderMailsFromSavedEmls_AndGetMail()
+        public void AdvancedScan_ThenFolderMailsFromSavedEmls_WithTheirNotesNameRecipients_AndGetMail()
         {
             Host host = Host.Create(Host.Sample).Scan(null, ScanType.AdvancedScan);
             Assert.True(host.ScanResult);
@@ -141,6 +141,10 @@ namespace NSFReader.Tests
             host.Mails.Clear();
 
             Assert.Equal(3u, host.Reader.GetFolderItems(host.Params, host.Folder("Inbox").m_objFolderID));
+            Mail fromEml = host.Mail("Q1 sales figures");
+            Assert.Equal("CN=Jane Doe/O=Acme, CN=Peter Miller/OU=Sales/O=Acme", fromEml.To);
+            Assert.Equal("CN=Maria Garcia/O=Acme", fromEml.CC);
+            Assert.Equal("CN=Sales Archive/O=Acme", fromEml.BCC);
             Assert.Equal("Q1 sales figures", host.Reader.GetMail(host.Params, scanned.m_objMail_ID).Subject);
             Assert.Equal(1u, host.Reader.GetMailList(host.Params, new[] { scanned.m_objMail_ID }));
         }
