@@ -150,14 +150,18 @@ namespace NSFReader.Tests
         }
 
         [Fact]
-        public void GetAttachment_GivesTheAttachmentBytes()
+        public void GetAttachment_GivesTheAttachmentsExactBytes_LineEndsToo()
         {
-            Host host = Host.Create(Host.Sample).Scan(null, ScanType.AdvancedScan);
-            AttachmentID id = host.Mail("Q1 sales figures").Attachments.Cast<Attachment>().Single().Attachment_ID;
+            byte[] file = System.Text.Encoding.ASCII.GetBytes("step;owner\n1;Liu\n2;Hank\n");
+            string database = Host.CopyOfSample(xml => xml.SelectSingleNode("//file[@name='report.txt']/filedata").InnerText = Convert.ToBase64String(file));
+            Host host = Host.Create(database).Scan(null, ScanType.AdvancedScan);
+            Attachment scanned = host.Mail("Q1 sales figures").Attachments.Cast<Attachment>().Single();
+            AttachmentID id = scanned.Attachment_ID;
 
             Attachment attachment = host.Reader.GetAttachment(id);
+            Assert.Equal(file.Length, scanned.FileSize);
             Assert.Equal("report.txt", attachment.FileName);
-            Assert.StartsWith("Q1 2024 sales figures", System.Text.Encoding.ASCII.GetString(attachment.AsArray));
+            Assert.Equal(file, attachment.AsArray);
             Assert.Equal(1u, host.Reader.GetAttachmentsFromAttachmentIds(new[] { id }));
             Assert.Equal(attachment.AsArray, host.Attachments.Single().AsArray);
         }

@@ -73,7 +73,11 @@ namespace SysToolsInternalLib
                         string l_strFile = Path.Combine(TempFolderPath, Guid.NewGuid().ToString("N") + ".tmp");
                         l_lstExtracted.Add(l_strFile);
                         l_objFile.ExtractFile(l_strFile);
-                        l_objBody.Attachments.Add(l_objFile.Name, File.ReadAllBytes(l_strFile));
+                        MimePart l_objPart = l_objBody.Attachments.Add(l_objFile.Name, File.ReadAllBytes(l_strFile)) as MimePart;
+                        if (l_objPart != null)
+                        {
+                            l_objPart.ContentTransferEncoding = ContentEncoding.Base64;   // the file's exact bytes
+                        }
                     }
                 }
                 l_objMessage.Body = l_objBody.ToMessageBody();
