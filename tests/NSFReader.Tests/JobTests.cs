@@ -105,9 +105,11 @@ namespace NSFReader.Tests
             Assert.Equal("(UTC+01:00) Amsterdam, Berlin, Bern, Rome, Stockholm, Vienna", appt.StartTimeZone);
             Assert.Equal("+0100", appt.StartTimeZoneOffset);
             Assert.Equal(15, appt.ReminderMinutesBeforeStart);
+            Assert.EndsWith("effective " + new DateTime(2024, 3, 4).ToShortDateString() + " until " + new DateTime(2024, 3, 25).ToShortDateString(), appt.RecurrenceString);
             string ics = File.ReadAllText(appt.ICSPath);
             Assert.Contains("SUMMARY:Weekly project status", ics);
-            Assert.Contains("RRULE:FREQ=WEEKLY", ics);
+            Assert.Contains("DTSTART:20240304T100000\r\nDTEND:20240304T110000\r\n", ics);
+            Assert.Contains("RRULE:FREQ=WEEKLY;BYDAY=MO;UNTIL=20240325T235959\r\n", ics);
         }
 
         [Fact]

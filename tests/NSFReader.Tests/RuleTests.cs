@@ -132,6 +132,23 @@ namespace NSFReader.Tests
             Assert.Contains(p_strRule, File.ReadAllText(appt.ICSPath));
         }
 
+        [Fact]
+        public void AllDayCustomRepeat_EndsOnTheNextDayAndKeepsEveryDate()
+        {
+            string database = Host.CopyOfSample(xml =>
+            {
+                Host.SetText(xml, "910", "AppointmentType", "2");
+                Host.SetText(xml, "910", "RepeatUnit", "");
+            });
+            AppointmentItem appt = Host.Read(null, database).Calendars.Single();
+
+            string ics = File.ReadAllText(appt.ICSPath);
+            Assert.Contains("DTSTART;VALUE=DATE:20240304\r\nDTEND;VALUE=DATE:20240305\r\n", ics);
+            Assert.Contains("RDATE;VALUE=DATE:20240304,20240311,20240318,20240325\r\n", ics);
+            Assert.Equal(4, appt.RecurrenceString.Split(',').Length);
+            Assert.Contains(new DateTime(2024, 3, 25, 10, 0, 0).ToString(), appt.RecurrenceString);
+        }
+
         [Theory]
         [InlineData("(UTC+01:00) Amsterdam, Berlin", "+0100", 1, 0)]
         [InlineData("(UTC-03:30) Newfoundland", "-0330", 3, 30)]

@@ -35,7 +35,8 @@ namespace TORTEZA.ICSWriter
             l_lstLines.Add("DTSTAMP:" + DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'", CultureInfo.InvariantCulture));
             if (l_bAllDay)
             {
-                DateTime l_dtEnd = (l_objAppt.End.Date > l_objAppt.Start.Date ? l_objAppt.End.Date : l_objAppt.Start.Date).AddDays(1);
+                // the reader hands over the next day's midnight as an all-day event's End
+                DateTime l_dtEnd = l_objAppt.End.Date > l_objAppt.Start.Date ? l_objAppt.End.Date : l_objAppt.Start.Date.AddDays(1);
                 l_lstLines.Add("DTSTART;VALUE=DATE:" + FormatDate(l_objAppt.Start, true));
                 l_lstLines.Add("DTEND;VALUE=DATE:" + FormatDate(l_dtEnd, true));
             }
@@ -151,7 +152,8 @@ namespace TORTEZA.ICSWriter
             {
                 return p_dtValue.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
             }
-            return p_dtValue.ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'", CultureInfo.InvariantCulture);
+            // the appointment's own local time, written as RFC 5545's floating time (no 'Z')
+            return p_dtValue.ToString("yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture);
         }
 
         private static void AddText(List<string> p_lstLines, string p_strName, string p_strValue)

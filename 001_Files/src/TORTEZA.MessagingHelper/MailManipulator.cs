@@ -11,7 +11,6 @@ namespace TORTEZA.MessagingHelper
     {
         private static readonly string[] m_arrWeekDays = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };
         private static readonly string[] m_arrWeeks = { "first", "second", "third", "fourth", "fifth" };
-        private const string DATE_FORMAT = "dd/MM/yyyy";
 
         /// <summary>MD5 (hex) of the fields that identify a mail: sender, recipients, subject, sent date and body.</summary>
         public string GetMD5Value(Mail p_objMail)
@@ -32,7 +31,7 @@ namespace TORTEZA.MessagingHelper
         }
 
         /// <summary>Sets AppointmentItem.RecurrenceString from its RecurrenceObject,
-        /// e.g. "Occurs every 1 week(s) on Monday, Wednesday effective 01/03/2024 until 29/03/2024".</summary>
+        /// e.g. "Occurs every 1 week(s) on Monday, Wednesday effective 03/01/2024 until 03/29/2024" (the culture's dates).</summary>
         public string SetRecurrenceString(ref AppointmentItem p_objAppointment)
         {
             Recurrence l_objRec = p_objAppointment.RecurrenceObject;
@@ -84,11 +83,11 @@ namespace TORTEZA.MessagingHelper
             }
             if (l_objRec.RecurrenceStartDate != DateTime.MinValue)
             {
-                l_objText.Append(" effective " + l_objRec.RecurrenceStartDate.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+                l_objText.Append(" effective " + l_objRec.RecurrenceStartDate.ToShortDateString());
             }
             if (l_objRec.RecurrenceEndDate != DateTime.MinValue)
             {
-                l_objText.Append(" until " + l_objRec.RecurrenceEndDate.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+                l_objText.Append(" until " + l_objRec.RecurrenceEndDate.ToShortDateString());
             }
             else if (l_objRange != null && l_objRange.Occurrence > 0)
             {

@@ -22,10 +22,10 @@ namespace TORTEZA.SysMessagingItems
         public Yearly YearlyRecurrence { get; set; }
         public Custom CustomRecurrence { get; set; }
 
-        /// <summary>The custom pattern's start dates, else RepeatDates (comma-separated)</summary>
+        /// <summary>RepeatDates, which holds every date on both readers' paths, else the custom pattern's start dates (comma-separated)</summary>
         internal string GetCustomDates()
         {
-            return CustomRecurrence == null || string.IsNullOrEmpty(CustomRecurrence.RepeatStartDates) ? RepeatDates : CustomRecurrence.RepeatStartDates;
+            return string.IsNullOrEmpty(RepeatDates) && CustomRecurrence != null ? CustomRecurrence.RepeatStartDates : RepeatDates;
         }
 
         /// <summary>Notes week days (0 = Sunday) as "d" (in week p_iWeek) or "week.day", separated by ';' or ',' -> {week, day} pairs</summary>
