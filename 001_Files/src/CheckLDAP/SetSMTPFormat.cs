@@ -1,12 +1,11 @@
-// CheckLDAP.SetSMTPFormat: turns a Lotus Notes canonical name (CN=John Smith/OU=Sales/O=Acme) into an SMTP address,
-// either by an SMTP format and a domain, or by a name-to-address table read from a CSV file.
-// Addresses that are no Notes names (SMTP addresses, empty, null) are returned as they are.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace CheckLDAP
 {
+    /// <summary>Turns a Lotus Notes canonical name (CN=John Smith/OU=Sales/O=Acme) into an SMTP address by an SMTP format and a domain,
+    /// or by a name-to-address table from a CSV file; other addresses (SMTP, empty, null) are returned as they are.</summary>
     public class SetSMTPFormat
     {
         // parts of an SMTP format, e.g. "FirstName.LastName", "F.I.LastName", "FirstName_LastName@DomainName"

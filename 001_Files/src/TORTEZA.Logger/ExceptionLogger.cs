@@ -1,5 +1,3 @@
-// TORTEZA.Logger: the readers' log file. Writes through log4net; when the host has not configured log4net,
-// it configures once a file appender to <application folder>/TORTEZA_Logs/NSFReader.log.
 using System;
 using System.IO;
 using System.Text;
@@ -11,6 +9,8 @@ using log4net.Repository;
 
 namespace TORTEZA.Logger
 {
+    /// <summary>Readers' log file, via log4net; if the host has not configured log4net,
+    /// configures once a file appender to TORTEZA_Logs/NSFReader.log in the application folder.</summary>
     public class ExceptionLogger
     {
         private static readonly object m_objConfigLock = new object();

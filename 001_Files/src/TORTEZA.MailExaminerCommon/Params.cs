@@ -1,4 +1,3 @@
-// Scan/get settings a host passes to a reader, and the folder-completion notice a reader raises.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,6 +82,7 @@ namespace TORTEZA.MailExaminerCommon
         public FilterOption ObjectFilter { get; set; }
     }
 
+    /// <summary>Scan and get settings a host passes to a reader</summary>
     [Serializable]
     public class ScanParams
     {

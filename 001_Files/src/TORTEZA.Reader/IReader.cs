@@ -1,4 +1,3 @@
-// Contract of a mailbox reader plug-in: the host scans a source and is told of what is found through the events.
 using System;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MailExaminerCommon;
@@ -13,6 +12,7 @@ namespace TORTEZA.Reader
     public delegate void UpdatePercentage(int p_intPercent);
     public delegate void FolderItemsCompletion(ClsFolderCompletion p_objFolderCompletion);
 
+    /// <summary>Mailbox reader plug-in contract: the host scans a source; events tell it what is found</summary>
     public interface IReader
     {
         event MailboxFound eGetMailbox;

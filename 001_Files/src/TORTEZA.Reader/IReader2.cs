@@ -1,4 +1,3 @@
-// Second version of the reader contract (calendar, contact, task, journal, note and distribution-list items) and its factory.
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MailExaminerCommon;
 
@@ -11,6 +10,7 @@ namespace TORTEZA.Reader.Reader2
     public delegate void JournalFound(JournalItem p_objJournal);
     public delegate void DistributionListFound(DistListItem p_objDistList);
 
+    /// <summary>Second reader contract: calendar, contact, task, journal, note and distribution-list items</summary>
     public interface IReader2 : IReader
     {
         event CalendarFound eventCalendarFound;

@@ -1,7 +1,6 @@
-// Enumerations of the messaging model. Names that mean the same thing (one per caller's vocabulary) share one value.
 namespace TORTEZA.SysMessagingItems
 {
-    /// <summary>Kind of a folder (view) of a mailbox</summary>
+    /// <summary>Kind of a folder (view) of a mailbox; names that mean the same thing (one per caller's vocabulary) share one value</summary>
     public enum FolderType
     {
         Email = 0,

@@ -1,15 +1,13 @@
-// Identifiers of mailboxes, folders and items of the messaging model.
 using System;
 
 namespace TORTEZA.SysMessagingItems
 {
+    /// <summary>Id of a mailbox of the messaging model; folder and item ids follow</summary>
     [Serializable]
     public class MailboxID
     {
         public string m_strReaderID;
         public string m_strMailboxID;
-
-        public MailboxID() { }
 
         public MailboxID(string p_strReaderID, string p_strMailboxID)
         {

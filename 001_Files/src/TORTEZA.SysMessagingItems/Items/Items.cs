@@ -1,16 +1,14 @@
-// Mailboxes, folders and the items (mail, attachment, appointment, contact, task, journal, distribution list, note) a reader reports.
 using System;
 using System.Collections;
 
 namespace TORTEZA.SysMessagingItems
 {
+    /// <summary>Mailbox a reader reports, as are folders and items (mail, attachment, appointment, contact, task, journal, distribution list, note)</summary>
     [Serializable]
     public class Mailbox
     {
         public MailboxID m_objMailboxID;
         public string m_strMailboxName;
-
-        public Mailbox() { }
 
         public Mailbox(MailboxID p_objMailboxID, string p_strMailboxName)
         {
