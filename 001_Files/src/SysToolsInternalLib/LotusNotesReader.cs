@@ -1,5 +1,3 @@
-// SysToolsInternalLib: the Lotus Notes helper of the mail job's HTML path. It opens a database through a Notes session,
-// writes a note's body and $FILE attachments as an EML file and reports whether a note is read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +17,8 @@ namespace SysToolsInternalLib
         void CloseDBConnection();
     }
 
+    /// <summary>The Lotus Notes helper of the mail job's HTML path: opens a database in a Notes session, writes a note's
+    /// body and $FILE attachments as an EML file and reports whether a note is read.</summary>
     public class LotusNotesReaderClass : LotusNotesReader
     {
         private NotesSession m_objSession;

@@ -1,5 +1,3 @@
-// TORTEZA.ICSWriter.ConvertToICS: writes an appointment as an iCalendar (RFC 5545) .ics file:
-// one VEVENT with its times, texts, organizer, attendees and an RRULE (or RDATEs for custom repeats).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +8,8 @@ using TORTEZA.SysMessagingItems;
 
 namespace TORTEZA.ICSWriter
 {
+    /// <summary>Writes an appointment as an iCalendar (RFC 5545) .ics file: one VEVENT with its times, texts, organizer,
+    /// attendees and an RRULE (or RDATEs for custom repeats).</summary>
     public class ConvertToICS
     {
         private static readonly string[] m_arrDays = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };

@@ -1,4 +1,3 @@
-// TORTEZA.MessagingHelper.MailManipulator: the duplicate-mail hash of a mail and the readable text of an appointment's recurrence.
 using System;
 using System.Globalization;
 using System.Security.Cryptography;
@@ -7,6 +6,7 @@ using TORTEZA.SysMessagingItems;
 
 namespace TORTEZA.MessagingHelper
 {
+    /// <summary>The duplicate-mail hash of a mail and the readable text of an appointment's recurrence.</summary>
     public class MailManipulator
     {
         private static readonly string[] m_arrWeekDays = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };

@@ -1,9 +1,9 @@
-// Recurrence of an appointment and its daily, weekly, monthly, yearly and custom patterns.
 using System;
 using System.Collections.Generic;
 
 namespace TORTEZA.SysMessagingItems
 {
+    /// <summary>Recurrence of an appointment and its daily, weekly, monthly, yearly and custom patterns</summary>
     [Serializable]
     public class Recurrence
     {
