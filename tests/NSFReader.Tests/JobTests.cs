@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.NSFReader;
 using TORTEZA.Reader.Reader2;
@@ -70,6 +71,18 @@ namespace NSFReader.Tests
             Assert.True(host.Mail("Agenda for the status meeting").UnRead);
             Assert.False(mail.UnRead);
             Assert.Contains(host.Mail("Agenda for the status meeting").Attachments.Cast<Attachment>(), a => a.FileName.EndsWith(".ndl"));
+        }
+
+        [Fact]
+        public void FolderItems_Mails_AttachmentNamedWithFolders_IsSavedInTheAttachmentFolder()
+        {
+            string dest = Host.NewDir();
+            string database = Host.CopyOfSample(xml => ((XmlElement)xml.SelectSingleNode("//file[@name='report.txt']")).SetAttribute("name", @"..\report.txt"));
+            Host host = Host.Create(database, p => p.m_strDestinationPath = dest).Scan();
+            host.Reader.GetFolderItems(host.Params, host.Folder("Inbox").m_objFolderID);
+
+            Assert.Equal(@"..\report.txt", host.Mail("Q1 sales figures").Attachments.Cast<Attachment>().Single().FileName);
+            Assert.False(File.Exists(Path.Combine(dest, "report.txt")));
         }
 
         [Fact]

@@ -76,7 +76,7 @@ namespace TORTEZA.NSFReader
                                         objAttachment.FileName = objAttachment.DisplayName;
                                         byte[] TmpStr;
                                         TmpStr = Convert.FromBase64String(child.InnerText);
-                                        string filePath = Path.Combine(p_AttachmentPath, objNode.Attributes["name"].Value);
+                                        string filePath = Path.Combine(p_AttachmentPath, Path.GetFileName(objNode.Attributes["name"].Value));
 
                                         String filenameWithoutExt = Path.GetFileNameWithoutExtension(objNode.Attributes["name"].Value);
                                         String Extension = Path.GetExtension(objNode.Attributes["name"].Value);
