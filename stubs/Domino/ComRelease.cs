@@ -26,5 +26,10 @@ namespace TORTEZA.NSFReader
         {
             return System.Runtime.InteropServices.Marshal.AllocCoTaskMem(cb);
         }
+
+        public static void FreeCoTaskMem(IntPtr ptr)
+        {
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
+        }
     }
 }

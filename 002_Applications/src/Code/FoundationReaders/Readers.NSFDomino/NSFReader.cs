@@ -32,6 +32,7 @@ namespace TORTEZA.NSFReader
                 int.TryParse(objFileInfo.Length.ToString(), out ojILength);
                 IntPtr pIntPtr = new IntPtr();
                 pIntPtr = Marshal.AllocCoTaskMem(ojILength);
+                Marshal.FreeCoTaskMem(pIntPtr);
             }
             catch (Exception)
             {
