@@ -802,7 +802,6 @@ namespace TORTEZA.NSFReader
                 }
                 m_objMail1.Size = p_sizeKB;
 
-                p_objFilter.bIsHTML = p_objFilter_isHTML;
                 #endregion
             }
             catch (Exception e22)
@@ -812,6 +811,7 @@ namespace TORTEZA.NSFReader
             }
             finally
             {
+                p_objFilter.bIsHTML = p_objFilter_isHTML;
                 System.GC.Collect();
             }
             return m_objMail1;
