@@ -161,7 +161,9 @@ namespace NSFReader.Tests
             Assert.Equal("CN=Maria Garcia/O=Acme", fromEml.CC);
             Assert.Equal("CN=Sales Archive/O=Acme", fromEml.BCC);
             Assert.Equal("Q1 sales figures", host.Reader.GetMail(host.Params, scanned.m_objMail_ID).Subject);
+            host.Mails.Clear();
             Assert.Equal(1u, host.Reader.GetMailList(host.Params, new[] { scanned.m_objMail_ID }));
+            Assert.Equal("Q1 sales figures", host.Mails.Single().Subject);
         }
 
         [Fact]

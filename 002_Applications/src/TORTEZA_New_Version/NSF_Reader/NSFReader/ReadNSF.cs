@@ -1092,7 +1092,7 @@ namespace TORTEZA.NSFReader
                 {
                     strFolderID = mailid.m_objFolderID.m_strFolderID;
                     strMailID = mailid.GetUniqueID();
-                    convertToMail(strMailID, strFolderID, objAttach);
+                    ConversionObj_OnMailFound(convertToMail(strMailID, strFolderID, objAttach));
                 }
             }
             catch (Exception ex)
