@@ -208,9 +208,9 @@ namespace NSFReader.Tests
         }
 
         [Fact]
-        public void Serialize_ThenReaderFromSavedState_GivesMailboxAndFolders()
+        public void Serialize_ThenReaderFromSavedState_GivesMailboxFoldersAndMails()
         {
-            Host first = Host.Create(Host.Sample).Scan();
+            Host first = Host.Create(Host.Sample).Scan(null, ScanType.AdvancedScan);
             string state = Path.Combine(Host.NewDir(), "state.bin");
             Assert.True(first.Reader.Serialize(state));
 
@@ -220,6 +220,7 @@ namespace NSFReader.Tests
             restored.Reader.GetAllFolders(restored.Mailboxes[0].m_objMailboxID);
             Assert.Equal(first.Folders.Select(f => f.m_objFolderID.m_strFolderID).OrderBy(s => s),
                 restored.Folders.Select(f => f.m_objFolderID.m_strFolderID).OrderBy(s => s));
+            Assert.Equal(3u, restored.Reader.GetFolderItems(first.Params, first.Folder("Inbox").m_objFolderID));
         }
 
         [Fact]

@@ -502,6 +502,8 @@ namespace TORTEZA.NSFReader
 
                     m_objNsfReader = new NSFReader(m_strNSFFile, strTemp, m_objGuid, m_IsDemoVersion);
 
+                    LoadDLLOnce();
+
                     m_objNsfReader.eEmailFound += new NSFReader.NSFEmailFound(m_objNsfReader_eEmailFound);
                     m_objNsfReader.eCalendarFound += new NSFReader.NSFCalendarFound(m_objNsfReader_eCalendarFound);
                     m_objNsfReader.eTaskFound += new NSFReader.NSFTaskFound(m_objNsfReader_eTaskFound);
