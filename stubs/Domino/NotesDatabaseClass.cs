@@ -58,8 +58,7 @@ namespace Domino
             return m_lstViews.FirstOrDefault(v => string.Equals(v.Name, Name, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>The document's ParentView is the first view or folder in the file that holds it
-        /// (real Notes leaves it unset for a document not reached through a view).</summary>
+        /// <summary>The document has no ParentView, as in Notes for a document not reached through a view.</summary>
         public NotesDocument GetDocumentByID(string NoteID)
         {
             XmlElement xmlNote;
@@ -67,7 +66,7 @@ namespace Domino
             {
                 return null;
             }
-            return new NotesDocumentClass(this, m_lstViews.FirstOrDefault(v => v.m_lstNotes.Contains(xmlNote)), xmlNote);
+            return new NotesDocumentClass(this, null, xmlNote);
         }
 
         internal void Save()

@@ -67,7 +67,8 @@ namespace TORTEZA.NSFReader
                     objApptItem.m_objIPMClassType = IPMClassType.IPM_APPOINTMENT;
 
                     //folder path
-                    objApptItem.FolderPath = p_objCalendarDoc.ParentView.Name;
+                    if (p_objCalendarDoc.ParentView != null)
+                        objApptItem.FolderPath = p_objCalendarDoc.ParentView.Name;
 
                     //Subject 
                     objApptItem.Subject = readAttribute(p_objCalendarDoc, "Subject");

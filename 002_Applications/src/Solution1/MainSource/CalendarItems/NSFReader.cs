@@ -674,7 +674,8 @@ namespace TORTEZA.NSFReader
                     objTaskItem.Task_ID = objTaskID;
                     objTaskItem.m_objIPMClassType = IPMClassType.TASK;
 
-                    objTaskItem.FolderPath = p_objTodoDoc.ParentDatabase.FileName + "\\" + p_objTodoDoc.ParentView.Name;
+                    if (p_objTodoDoc.ParentView != null)
+                        objTaskItem.FolderPath = p_objTodoDoc.ParentDatabase.FileName + "\\" + p_objTodoDoc.ParentView.Name;
                     objTaskItem.Body = ((object[])p_objTodoDoc.GetItemValue("Body"))[0].ToString();
                     objTaskItem.Subject = ((object[])p_objTodoDoc.GetItemValue("Subject"))[0] as string;
                     objTaskItem.CC = m_objSetSMTPFormat.checkLDAPAddress(((object[])p_objTodoDoc.GetItemValue("CopyTo"))[0] as string);

@@ -183,7 +183,8 @@ namespace TORTEZA.NSFReader
 
                 objJournal.m_objIPMClassType = IPMClassType.Journal;
 
-                objJournal.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + p_objJournalDoc.ParentView.Name;
+                if (p_objJournalDoc.ParentView != null)
+                    objJournal.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + p_objJournalDoc.ParentView.Name;
 
                 string journalFrom = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
             

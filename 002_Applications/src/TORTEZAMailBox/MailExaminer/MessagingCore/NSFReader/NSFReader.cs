@@ -172,7 +172,8 @@ namespace TORTEZA.NSFReader
                 objContact.Contact_ID = new ContactID();
                 objContact.Contact_ID.m_objFolderID = p_objFolderId;
                 objContact.Contact_ID.strContactID = p_objContactDoc.NoteID;
-                objContact.FolderPath = p_objContactDoc.ParentDatabase.FileName + "\\" + p_objContactDoc.ParentView.Name;
+                if (p_objContactDoc.ParentView != null)
+                    objContact.FolderPath = p_objContactDoc.ParentDatabase.FileName + "\\" + p_objContactDoc.ParentView.Name;
 
                 objContact.FullName = (readAttribute(p_objContactDoc, "FirstName") + " " + readAttribute(p_objContactDoc, "LastName")).Trim();
                 if (objContact.FullName == "")
