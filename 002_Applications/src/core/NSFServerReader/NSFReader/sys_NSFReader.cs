@@ -89,7 +89,7 @@ namespace TORTEZA.NSFReader
                 l_objNSFProperties.ConfidentialString = strEnterConfidentialString;
                 l_objMail.m_objCustomPropertiesHash.Add("ConfidentialString", strEnterConfidentialString);
 
-                string strRecipientList = null;
+                string strRecipientList = "";
                 string strRecipient = null;
                 string strSendTo = null;
                 string strInetSendTo = null;
@@ -228,7 +228,7 @@ namespace TORTEZA.NSFReader
                 }
 
                 string strCopyTo = null;
-                string strCopyRL = null;
+                string strCopyRL = "";
                 string strCopyTo1 = null;
                 string strCopyTo2 = null;
 

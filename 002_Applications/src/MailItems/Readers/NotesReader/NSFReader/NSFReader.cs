@@ -98,7 +98,7 @@ namespace TORTEZA.NSFReader
                 m_objMail1.m_objCustomPropertiesHash.Add("ConfidentialString", p_strConfidential);
 
                 string p_strTemp = null;
-                string p_strSendToTemp = null, p_Inetsendto = null, p_Sendto = null, p_AltSendto = null, p_EnterSendTo = null;
+                string p_strSendToTemp = "", p_Inetsendto = null, p_Sendto = null, p_AltSendto = null, p_EnterSendTo = null;
                 try
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("InetSendTo")).Length > 0)
@@ -229,7 +229,7 @@ namespace TORTEZA.NSFReader
                 {
                     m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[SendTo] :", e5);
                 }
-                string p_strCopyTo = null, p_temp = null, p_strCopy = null;
+                string p_strCopyTo = "", p_temp = null, p_strCopy = null;
                 try
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("InetCopyTo")).Length > 0)
