@@ -74,7 +74,7 @@ namespace NSFReader.Tests
         }
 
         [Fact]
-        public void FolderItems_Mails_AttachmentNamedWithFolders_IsSavedInTheAttachmentFolder()
+        public void FolderItems_Mails_AttachmentNamedWithFoldersStaysInTheAttachmentFolder_DocLinkFileIsRemovedOnceAttached()
         {
             string dest = Host.NewDir();
             string database = Host.CopyOfSample(xml => ((XmlElement)xml.SelectSingleNode("//file[@name='report.txt']")).SetAttribute("name", @"..\report.txt"));
@@ -83,6 +83,7 @@ namespace NSFReader.Tests
 
             Assert.Equal(@"..\report.txt", host.Mail("Q1 sales figures").Attachments.Cast<Attachment>().Single().FileName);
             Assert.False(File.Exists(Path.Combine(dest, "report.txt")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(dest, "AttachFolder"), "*.ndl"));
         }
 
         [Fact]

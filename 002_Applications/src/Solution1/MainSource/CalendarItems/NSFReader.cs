@@ -135,9 +135,9 @@ namespace TORTEZA.NSFReader
                 DocUNID = DocUNID.Insert(17, "-ON");
                 DocUNID = DocUNID.Insert(28, ":");
 
-                NDLPath.FileName = Path.Combine(m_strAttachmentPath, strAttachmentName);
+                NDLPath.PathName = Path.Combine(m_strAttachmentPath, strAttachmentName);
 
-                StreamWriter NDLFile = new StreamWriter(NDLPath.FileName);
+                StreamWriter NDLFile = new StreamWriter(NDLPath.PathName);
 
                 NDLFile.WriteLine("<NDL>");
                 NDLFile.WriteLine("<REPLICA " + DBReplicaID + ">");

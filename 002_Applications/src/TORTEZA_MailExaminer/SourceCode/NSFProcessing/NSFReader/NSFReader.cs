@@ -137,8 +137,8 @@ namespace TORTEZA.NSFReader
                     {
                         try
                         {
-                            if (File.Exists(attItem.FileName))
-                                obj_mail.AddFileAttachment(attItem.FileName);
+                            if (File.Exists(attItem.PathName))
+                                obj_mail.AddFileAttachment(attItem.PathName);
                             else
                                 m_objLogFile.LogDebug(METHOD + "Attachment name " + Path.GetFileName(attItem.PathName) + " is not exists.");
                         }
