@@ -1,6 +1,7 @@
 // The rules the jobs rest on: filters, exclusions, duplicates, folder mapping, SMTP addresses, recurrence kinds,
 // time-zone offsets, delivery priority, the demo version's cap and the factory's refusals.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -75,6 +76,11 @@ namespace NSFReader.Tests
             FilterOption filter = Host.Filter();
             filter.bIsExcludeDupContacts = true;
             Assert.Single(Host.Read(filter).Contacts);
+
+            // the same name and fax, another office (primary) phone: not a duplicate
+            filter.DupContactFields = new ArrayList { "FullName", "PrimaryPhoneNumber" };
+            string database = Host.CopyOfSample(xml => Host.SetText(xml, "91C", "OfficePhoneNumber", "+49 30 7777777"));
+            Assert.Equal(2, Host.Read(filter, database).Contacts.Count);
         }
 
         [Fact]

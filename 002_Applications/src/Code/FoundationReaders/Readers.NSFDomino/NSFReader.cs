@@ -684,7 +684,7 @@ String notesDocForm = (( (((IDocument)docColl)).GetItemValue("Form") as object[]
                                 strHashval += p_objContact.Birthday;
                                 break;
                             case "PrimaryPhoneNumber":
-                                strHashval += p_objContact.BusinessFaxNumber;
+                                strHashval += p_objContact.BusinessTelephoneNumber;
                                 break;
                             case "BusinessFaxNumber":
                                 strHashval += p_objContact.BusinessFaxNumber;
