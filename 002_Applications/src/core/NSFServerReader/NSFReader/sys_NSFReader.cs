@@ -567,9 +567,9 @@ namespace TORTEZA.NSFReader
 
                 string strEnterImportance = readAttribute(p_objCurrentDoc, "Importance");
                 string strEnterFollowUpStatus = readAttribute(p_objCurrentDoc, "FollowUpStatus");
-                if (string.IsNullOrEmpty(strEnterFollowUpStatus))
+                if (string.IsNullOrEmpty(strEnterImportance))
                 {
-                    l_objNSFProperties.Importance = 2;
+                    l_objNSFProperties.Importance = 1;
                 }
                 else
                 {
