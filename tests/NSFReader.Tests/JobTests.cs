@@ -197,12 +197,15 @@ namespace NSFReader.Tests
             Assert.Equal("Anna Schmidt", host.Reader.GetContact(host.Params, contactId).FullName);
             Assert.Equal("Prepare board slides", host.Reader.GetTask(host.Params, taskId).Subject);
             Assert.Equal("Notes from the customer visit", host.Reader.GetJournal(host.Params, journalId).Subject);
+            host.Calendars.Clear();
             host.Tasks.Clear();
             host.Journals.Clear();
             host.Contacts.Clear();
+            Assert.Equal(1u, host.Reader.GetCalendarList(host.Params, new[] { calendarId }));
             Assert.Equal(1u, host.Reader.GetTaskList(host.Params, new[] { taskId }));
             Assert.Equal(1u, host.Reader.GetJournalList(host.Params, new[] { journalId }));
             Assert.Equal(1u, host.Reader.GetContactList(host.Params, new[] { contactId }));
+            Assert.Equal("Weekly project status", host.Calendars.Single().Subject);
             Assert.Equal("Prepare board slides", host.Tasks.Single().Subject);
             Assert.Equal("Notes from the customer visit", host.Journals.Single().Subject);
             Assert.Equal("Anna Schmidt", host.Contacts.First().FullName);

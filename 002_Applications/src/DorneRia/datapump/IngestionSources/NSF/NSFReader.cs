@@ -347,6 +347,7 @@ namespace TORTEZA.NSFReader
                 objDocument = m_objNotesDB.GetDocumentByID(strTemp);
                 if (objDocument != null)
                 {
+                    m_objListOfAppt.Clear();
                     objReturnCalendar = addCalendarTableData(objDocument, strAttachPath, objFolderID, p_objMode);
                 }
 
