@@ -1,4 +1,4 @@
-// Part of the Lotus Notes COM interop stand-in, compiled into the reader (002_Applications), not into Interop.Domino.
+// Part of the Lotus Notes COM interop stand-in, compiled into the reader (TORTEZA.NSFReader), not into Interop.Domino.
 // Why it is here: the reader releases Domino objects with Marshal.ReleaseComObject, which throws for objects that are not
 // COM objects (ArgumentException on Windows, PlatformNotSupportedException under Mono/.NET on Linux), and the stand-in's
 // objects are plain .NET objects. This global alias makes every unqualified `Marshal.` in the reader bind to ComRelease,
