@@ -1,7 +1,6 @@
 // Stand-in for Lotus Notes' COM interop (Interop.Domino, as tlbimp makes it from domobj.tlb): Lotus Notes is not to be had here.
-// Only the interfaces and members the reader calls, in tlbimp's shape (NotesView : IView, NotesDocument : IDocument,
-// NotesRichTextItem : NotesItem, creatable class NotesSessionClass). The classes behind them read the XML database files
-// described in NotesDatabaseClass.cs.
+// Only the interfaces and members the reader calls, in tlbimp's shape (NotesRichTextItem : NotesItem, creatable class
+// NotesSessionClass). The classes behind them read the XML database files described in NotesDatabaseClass.cs.
 using System;
 
 namespace Domino
@@ -31,14 +30,10 @@ namespace Domino
         string FileName { get; }
     }
 
-    public interface IView
+    public interface NotesView
     {
         string Name { get; }
         bool IsFolder { get; }
-    }
-
-    public interface NotesView : IView
-    {
         NotesViewEntryCollection AllEntries { get; }
         NotesDocument GetFirstDocument();
         NotesDocument GetNextDocument(NotesDocument Document);
@@ -49,14 +44,10 @@ namespace Domino
         int Count { get; }
     }
 
-    public interface IDocument
+    public interface NotesDocument
     {
         /// <summary>The item's values (string, double or DateTime elements); object[]{""} when there is no such item.</summary>
         object[] GetItemValue(string ItemName);
-    }
-
-    public interface NotesDocument : IDocument
-    {
         string NoteID { get; }
         int Size { get; }
         DateTime Created { get; }

@@ -52,8 +52,8 @@ namespace TORTEZA.NSFReader
                     objAppt.Appointment_ID = objApptId;
                     objAppt.m_objIPMClassType = IPMClassType.Appointment;
 
-                    if (!(((IView)p_objCalendarDoc.ParentView).Name == "($Meetings)"))
-                        objAppt.FolderPath = ((IView)p_objCalendarDoc.ParentView).Name;
+                    if (!(p_objCalendarDoc.ParentView.Name == "($Meetings)"))
+                        objAppt.FolderPath = p_objCalendarDoc.ParentView.Name;
                     else
                         objAppt.FolderPath = "Calendar";
 

@@ -84,10 +84,6 @@ namespace TORTEZA.NSFReader
                         {
                             notesView = (view as NotesView);
 
-                            var viewName = (notesView as IView).Name;
-
-                            var viewIsFolder = (notesView as IView).IsFolder;
-
                             if (notesView != null)
                             {
                                 if (notesView.Name == "(Recent Contacts)" || notesView.Name == "My Contacts")
@@ -244,7 +240,7 @@ namespace TORTEZA.NSFReader
                         if (docColl != null)
                         {
 
-String notesDocForm = (( (((IDocument)docColl)).GetItemValue("Form") as object[]) )[0] as String;
+                            String notesDocForm = (docColl.GetItemValue("Form") as object[])[0] as String;
                             if ((notesDocForm == "") || (notesDocForm.ToUpper() == "MEMO") || (notesDocForm.ToUpper() == "REPLY")
                                 || (notesDocForm.ToUpper() == "RETURN RECEIPT") || (notesDocForm.ToUpper() == "PERSONAL STATIONERY") 
                                                                                 || (notesDocForm.ToUpper() == "BOOKMARK")
@@ -895,7 +891,7 @@ String notesDocForm = (( (((IDocument)docColl)).GetItemValue("Form") as object[]
 
             try
             {
-                strValue = (((IDocument)p_objNotesMailDoc).GetItemValue(p_strkey) as object[])[0] as string;
+                strValue = (p_objNotesMailDoc.GetItemValue(p_strkey) as object[])[0] as string;
                 if (strValue == null)
                 {
                     strValue = "";

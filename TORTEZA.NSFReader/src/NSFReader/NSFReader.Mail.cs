@@ -234,7 +234,7 @@ namespace TORTEZA.NSFReader
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("InetCopyTo")).Length > 0)
                     {
-                        System.Object p_obj4 = p_objCurrentDoc.GetItemValue("InetCopyTo"); // converting the type from the IDocument.
+                        System.Object p_obj4 = p_objCurrentDoc.GetItemValue("InetCopyTo");
                         p_strCopy = ((object[])p_obj4)[0] as string;
                         if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
                         {
@@ -265,7 +265,7 @@ namespace TORTEZA.NSFReader
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("CopyTo")).Length > 0)
                         {
-                            System.Object p_obj5 = p_objCurrentDoc.GetItemValue("CopyTo"); // converting the type from the IDocument.
+                            System.Object p_obj5 = p_objCurrentDoc.GetItemValue("CopyTo");
                             p_strCopy = ((object[])p_obj5)[0] as string;
                             if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
                             {
@@ -371,7 +371,7 @@ namespace TORTEZA.NSFReader
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("BlindCopyTo")).Length > 0)
                     {
-                        System.Object p_obj8 = p_objCurrentDoc.GetItemValue("BlindCopyTo"); // converting the type from the IDocument.
+                        System.Object p_obj8 = p_objCurrentDoc.GetItemValue("BlindCopyTo");
                         p_bccTo = ((object[])p_obj8)[0] as string;
                         if (!string.IsNullOrEmpty(p_bccTo) && p_bccTo != ".")
                         {
