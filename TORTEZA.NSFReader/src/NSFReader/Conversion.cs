@@ -472,7 +472,7 @@ namespace TORTEZA.NSFReader
                         try
                         {
                             objAttachment.Hidden = true;
-                            objAttachment.ContentID = ((CHILKATMAILLib2.IChilkatEmail2)p_objChilkatMail).GetAttachmentContentID(i);
+                            objAttachment.ContentID = p_objChilkatMail.GetAttachmentContentID(i);
                         }
                         catch (Exception ex)
                         {
@@ -483,7 +483,7 @@ namespace TORTEZA.NSFReader
                         if (p_List == null)
                             p_List = new ArrayList();
 
-                        string strFileName = ((CHILKATMAILLib2.IChilkatEmail2)p_objChilkatMail).GetAttachmentFilename(i);
+                        string strFileName = p_objChilkatMail.GetAttachmentFilename(i);
 
                         objAttachment.DisplayName = strFileName;
                         objAttachment.FileName = strFileName;
@@ -492,7 +492,7 @@ namespace TORTEZA.NSFReader
 
                         if (p_attachFilterObj == null || p_attachFilterObj.ExcludeAll == false)
                         {
-                            byte[] attachmentdata = (byte[])((CHILKATMAILLib2.IChilkatEmail2)p_objChilkatMail).GetAttachmentData(i);
+                            byte[] attachmentdata = (byte[])p_objChilkatMail.GetAttachmentData(i);
                             string strsaveDir = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
 
                             if (Directory.Exists(strsaveDir) == false)

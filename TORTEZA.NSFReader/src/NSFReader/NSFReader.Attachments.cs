@@ -135,7 +135,7 @@ namespace TORTEZA.NSFReader
                                         {
                                             objAttachItem.AttachmentContactPhoto = true;
                                         }
-                                        NotesEmbeddedObject l_objEmbeddObj2 = (NotesEmbeddedObject)p_objDocAttachment.GetAttachment(objValue.ToString());
+                                        NotesEmbeddedObject l_objEmbeddObj2 = p_objDocAttachment.GetAttachment(objValue.ToString());
                                         if (l_objEmbeddObj2 != null)
                                         {
                                             string l_strAttachmentName = l_objEmbeddObj2.Name;

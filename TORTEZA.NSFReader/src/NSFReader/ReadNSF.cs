@@ -627,7 +627,7 @@ namespace TORTEZA.NSFReader
             {
                 inFilePath = m_objNsfReader.ReadRegistry();
 
-                m_objNotesSession = (Domino.NotesSession)m_objNsfReader.LoadDominoAssembly(inFilePath);
+                m_objNotesSession = m_objNsfReader.LoadDominoAssembly(inFilePath);
             }
             catch (Exception ex)
             {
@@ -643,7 +643,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 inFilePath = m_objNsfReader.ReadRegistry();
-                m_objNotesSession = (Domino.NotesSession)m_objNsfReader.LoadDominoAssembly(inFilePath);
+                m_objNotesSession = m_objNsfReader.LoadDominoAssembly(inFilePath);
             }
             catch (Exception ex)
             {
@@ -860,11 +860,11 @@ namespace TORTEZA.NSFReader
                     {
                         try
                         {
-                            if (str == "($All)" && p_objFilter != null && !(bool)p_objFilter.bAllDocument)
+                            if (str == "($All)" && p_objFilter != null && !p_objFilter.bAllDocument)
                             {
                                 continue;
                             }
-                            pView = (Domino.NotesView)m_objNsfReader.m_objNotesDB.GetView(str);
+                            pView = m_objNsfReader.m_objNotesDB.GetView(str);
                         }
                         
                         catch (Exception e)
@@ -878,7 +878,7 @@ namespace TORTEZA.NSFReader
 
                         try
                         {
-                            objFolder.m_objFolderID = (FolderID)this.m_FolderDict[str];
+                            objFolder.m_objFolderID = this.m_FolderDict[str];
                         }
                         catch (Exception e)
                         {
@@ -1420,7 +1420,7 @@ namespace TORTEZA.NSFReader
             AttachFilterOptions objAttach = null;
             try
             {
-                cObj = new Conversion((string)m_strNSFFile, m_strEmlFolder);
+                cObj = new Conversion(m_strNSFFile, m_strEmlFolder);
                 if (p_GetParmsobj != null)
                 {
                     objAttach = p_GetParmsobj.AttachFilter;
@@ -1479,7 +1479,7 @@ namespace TORTEZA.NSFReader
             string methodName = "converToMail";
             string mailPath = string.Empty;
             Mail m = null;
-            Conversion cObj = new Conversion((string)m_strNSFFile, m_strEmlFolder);
+            Conversion cObj = new Conversion(m_strNSFFile, m_strEmlFolder);
             Dictionary<string, string> objMailDict = new Dictionary<string, string>();
 
             try
@@ -1634,7 +1634,7 @@ namespace TORTEZA.NSFReader
             string emlpath = string.Empty;
             try
             {
-                cObj = new Conversion((string)m_strNSFFile, m_strEmlFolder);
+                cObj = new Conversion(m_strNSFFile, m_strEmlFolder);
                 foreach (AttachmentID attachmntID in p_objAttachmentIds)
                 {
                     MailID objMailID = (MailID)attachmntID.m_objItemID;
@@ -2075,7 +2075,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 m_MailBoxObj = null;
-                m_FolderObjDict = (null);
+                m_FolderObjDict = null;
                 m_strNSFFile = null;
                 m_strEmlFolder = null;
 
