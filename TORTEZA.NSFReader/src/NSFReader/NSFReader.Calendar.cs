@@ -983,7 +983,7 @@ namespace TORTEZA.NSFReader
                             {
                                 /////////////DAILY
                                 case ("D"):
-                                    objAppt.RecurrenceType = 0;
+                                    objAppt.RecurrenceType = (int)RecType.DAILY;
                                     objApptRec.DailyRecurrence = new Daily();
                                     objApptRec.DailyRecurrence.RepeatforUnit = strRecurrFor;
                                     objApptRec.DailyRecurrence.NoEndDate = bNoEndDate;
@@ -994,7 +994,7 @@ namespace TORTEZA.NSFReader
                                 case ("YD"):
                                 case ("YP"):
 
-                                    objAppt.RecurrenceType = 3;
+                                    objAppt.RecurrenceType = (int)RecType.YEARLY;
                                     objApptRec.YearlyRecurrence = new Yearly();
                                     objApptRec.YearlyRecurrence.RepeatforUnit = strRecurrFor;
                                     objApptRec.YearlyRecurrence.Occurrence = numSchedEvent;
@@ -1004,7 +1004,7 @@ namespace TORTEZA.NSFReader
 
                                 ////////////WEEKLY
                                 case ("W"):
-                                    objAppt.RecurrenceType = 1;
+                                    objAppt.RecurrenceType = (int)RecType.WEEKLY;
                                     objApptRec.WeeklyRecurrence = new Weekly();
                                     objApptRec.WeeklyRecurrence.RepeatforUnit = strRecurrFor;
                                     objApptRec.WeeklyRecurrence.NoEndDate = bNoEndDate;
@@ -1015,7 +1015,7 @@ namespace TORTEZA.NSFReader
 
                                 //////////MONTHLY
                                 case ("MD"):
-                                    objAppt.RecurrenceType = 2;
+                                    objAppt.RecurrenceType = (int)RecType.MONTHLY;
                                     objApptRec.MonthlyRecurrence = new Monthly();
                                     objApptRec.MonthlyRecurrence.RecSubType = RecSubType.Monthly_by_Date;
                                     objApptRec.MonthlyRecurrence.RepeatforUnit = strRecurrFor;
@@ -1026,7 +1026,7 @@ namespace TORTEZA.NSFReader
                                     break;
 
                                 case ("MP"):
-                                    objAppt.RecurrenceType = 2;
+                                    objAppt.RecurrenceType = (int)RecType.MONTHLY;
                                     objApptRec.MonthlyRecurrence = new Monthly();
                                     objApptRec.MonthlyRecurrence.RecSubType = RecSubType.Monthly_by_Day;
                                     objApptRec.MonthlyRecurrence.RepeatforUnit = strRecurrFor;
@@ -1038,7 +1038,7 @@ namespace TORTEZA.NSFReader
 
                                 ////////////YEARLY
                                 case ("Y"):
-                                    objAppt.RecurrenceType = 3;
+                                    objAppt.RecurrenceType = (int)RecType.YEARLY;
                                     objApptRec.YearlyRecurrence = new Yearly();
                                     objApptRec.YearlyRecurrence.RepeatforUnit = strRecurrFor;
                                     objApptRec.YearlyRecurrence.Occurrence = numSchedEvent;
@@ -1048,7 +1048,7 @@ namespace TORTEZA.NSFReader
 
                                 ////////////CUSTOM
                                 default:
-                                    objAppt.RecurrenceType = 4;
+                                    objAppt.RecurrenceType = (int)RecType.CUSTOM;
                                     objApptRec.CustomRecurrence = new Custom();
                                     setCustomReccurrance(ref objApptRec, p_objCalendarDoc);
                                     break;

@@ -1959,7 +1959,7 @@ namespace TORTEZA.NSFReader
             }
             finally
             {
-                if (p_objScanParams.m_objScanType != 0)
+                if (p_objScanParams.m_objScanType != ScanType.FastScan)
                 {
                     m_objNsfReader.CloseSession();
                     m_objNsfReader = null;
