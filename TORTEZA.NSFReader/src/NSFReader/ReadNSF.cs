@@ -1002,10 +1002,10 @@ namespace TORTEZA.NSFReader
 
 
 
-    /// <summary>
-    /// 返回父文件夹的FolderID
-    /// </summary>
-    private FolderID getParentFolderID(string p_ParentFolder)
+        /// <summary>
+        /// Returns the FolderID of the parent folder
+        /// </summary>
+        private FolderID getParentFolderID(string p_ParentFolder)
         {
             FolderID objParent = null;
 
@@ -1238,7 +1238,7 @@ namespace TORTEZA.NSFReader
         }
         #endregion
 
-        #region "---------- GetNote and Lost ---------- "
+        #region "---------- GetNote and List ---------- "
         /// <summary>
         /// Will return the note details, currently not in use
         /// </summary>
@@ -1816,15 +1816,15 @@ namespace TORTEZA.NSFReader
             bool bRetVal = false;
             MailboxID objMailBoxId = null;
             m_objLogFile.LogError(CLASS_NAME, methodName, "in scan");
-            string teststring;
+            string strOperation;
 
             if (p_objScanParams.m_iNumOfThreadsInPool == 0)
             {
-                 teststring = "Join";
+                 strOperation = "Join";
             }
             else
             {
-                 teststring = "Merge";
+                 strOperation = "Merge";
             }
       
 
@@ -1888,7 +1888,7 @@ namespace TORTEZA.NSFReader
                     }
                     LoadDLLOnce();
 
-                    bRetVal = getNSFFolders(objMailBoxId, Path.GetFileName(SrcNSFFile),teststring , objFilter);
+                    bRetVal = getNSFFolders(objMailBoxId, Path.GetFileName(SrcNSFFile),strOperation , objFilter);
 
                     m_objLogFile.LogError(CLASS_NAME, methodName, "getFolderCompleted ");
                     m_objNsfReader.m_MailBoxName = Path.GetFileName(m_strNSFFile);
