@@ -1165,7 +1165,7 @@ namespace TORTEZA.NSFReader
                         {
                             ReadDXLClass objReadDXLClass;
                             objReadDXLClass = new ReadDXLClass();
-                            attachment = objReadDXLClass.SaveAttachment(m_lotesNotesSession, p_objCalendarDoc, p_strAttachPath, objAppt.Subject);
+                            attachment = objReadDXLClass.SaveAttachment(m_lotusNotesSession, p_objCalendarDoc, p_strAttachPath, objAppt.Subject);
                         }
                     }
 

@@ -994,7 +994,7 @@ namespace TORTEZA.NSFReader
                         else if (lstAttachments == null || lstAttachments.Count == 0)
                         {
                             ReadDXLClass objReadDXLClass = new ReadDXLClass();
-                            lstAttachments = objReadDXLClass.SaveAttachment(m_lotesNotesSession, p_objTodoDoc, p_strAttachPath, "");
+                            lstAttachments = objReadDXLClass.SaveAttachment(m_lotusNotesSession, p_objTodoDoc, p_strAttachPath, "");
                         }
                     }
 

@@ -20,18 +20,18 @@ namespace TORTEZA.NSFReader
         [MethodImpl(MethodImplOptions.NoInlining)]//Silent Exception 
 
 
-        public Dictionary<string, SysMsgItems.FolderID> getFolders(SysMsgItems.MailboxID p_objMailBoxID, ref bool p_Ierr)
+        public Dictionary<string, SysMsgItems.FolderID> getFolders(SysMsgItems.MailboxID p_objMailBoxID, ref bool p_bSuccess)
         {
-            string m = "getFolders()";
+            string methodName = "getFolders()";
             Dictionary<string, SysMsgItems.FolderID> lfolderWithID = new Dictionary<string, SysMsgItems.FolderID>();
             try
             {
                 SysMsgItems.FolderID objFolderId = new SysMsgItems.FolderID();
                 FileInfo objFileInfo = new FileInfo(m_strNSFName);
-                int ojILength;
-                int.TryParse(objFileInfo.Length.ToString(), out ojILength);
+                int iFileLength;
+                int.TryParse(objFileInfo.Length.ToString(), out iFileLength);
                 IntPtr pIntPtr = new IntPtr();
-                pIntPtr = Marshal.AllocCoTaskMem(ojILength);
+                pIntPtr = Marshal.AllocCoTaskMem(iFileLength);
                 Marshal.FreeCoTaskMem(pIntPtr);
             }
             catch (Exception)
@@ -46,15 +46,15 @@ namespace TORTEZA.NSFReader
                 }
                 if (m_objNotesDB == null)
                 {
-                    p_Ierr = false;
-                    m_objLogFile.LogDebug("\n\n************************ " + CLASS_NAME + m + " [Database object is null] **********************:\n");
+                    p_bSuccess = false;
+                    m_objLogFile.LogDebug("\n\n************************ " + CLASS_NAME + methodName + " [Database object is null] **********************:\n");
                     return null;
                 }
-                object[] notesDBFetched = null;
+                object[] notesViews = null;
 
                 if (m_objNotesDB != null)
                 {
-                    notesDBFetched = (m_objNotesDB.Views as object[]);
+                    notesViews = (m_objNotesDB.Views as object[]);
                 }
                 m_objLogFile.LogDebug("getting Default Folder");
                 ReturnFolderID("($All)", p_objMailBoxID, ref lfolderWithID);
@@ -69,15 +69,15 @@ namespace TORTEZA.NSFReader
                 ReturnFolderID("($ToDo)", p_objMailBoxID, ref lfolderWithID, SysMsgItems.FolderType.TaskFolder);
 
                 m_objLogFile.LogDebug("getting Default Folder Complete");
-                if (notesDBFetched == null)
+                if (notesViews == null)
                 {
                     if (!lfolderWithID.ContainsKey("($All)"))
                         lfolderWithID.Add("($All)", null);
                     m_objLogFile.LogDebug("**************************************  docColl is null ****************************************");
                 }
-                if (notesDBFetched != null)
+                if (notesViews != null)
                 {
-                    foreach (var view in notesDBFetched)
+                    foreach (var view in notesViews)
                     {
                         NotesView notesView = null;
                         try
@@ -105,10 +105,10 @@ namespace TORTEZA.NSFReader
                                 }
                                 catch (Exception ex)
                                 {
-                                    m_objLogFile.LogError("************************* ", m, ex.Message);
+                                    m_objLogFile.LogError("************************* ", methodName, ex.Message);
                                     if (ex.Message.Contains("External component has thrown an exception."))
                                     {
-                                        p_Ierr = false;
+                                        p_bSuccess = false;
                                         lfolderWithID = null;
                                         break;
                                     }
@@ -127,7 +127,7 @@ namespace TORTEZA.NSFReader
                         }
                         catch (Exception ex)
                         {
-                            p_Ierr = false;
+                            p_bSuccess = false;
                             m_objLogFile.LogDebug("Inside catch block 1");
                             if (m_objNotesDB != null)
                             {
@@ -135,7 +135,7 @@ namespace TORTEZA.NSFReader
                             }
                             m_objNotesDB = null;
                             lfolderWithID = null;
-                            m_objLogFile.LogError(CLASS_NAME, m + "getFolders-> [For Loop] :", ex);
+                            m_objLogFile.LogError(CLASS_NAME, methodName + "getFolders-> [For Loop] :", ex);
                         }
                     }
                 }
@@ -144,9 +144,9 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                p_Ierr = false;
+                p_bSuccess = false;
                 m_objLogFile.LogDebug("Inside catch block 2");
-                m_objLogFile.LogError(CLASS_NAME, m, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
             return lfolderWithID;
         }
@@ -155,17 +155,17 @@ namespace TORTEZA.NSFReader
 
         internal uint GetFolderItems(SysMsgItems.FolderID p_objFolderId, Filter p_objFilter, Mode p_objMode, string p_FolderPath, ref Dictionary<string, MailItem> p_FolderDic, AttachFilterOptions p_AttachFilterObj)
         {
-            string m = "GetFolderItems";
+            string methodName = "GetFolderItems";
             string strException = string.Empty;
             SysMsgItems.Mail objmail = null;
             SysMsgItems.AppointmentItem objCalAppts = null;
             SysMsgItems.TaskItem objTask = null;
             SysMsgItems.ContactItem objContact = null;
-            SysMsgItems.DistListItem objDistAppts = null;
+            SysMsgItems.DistListItem objDistList = null;
             SysMsgItems.JournalItem objJournal = null;
 
             NotesView objNotesFolder = null;
-            NotesDocument docColl = null;
+            NotesDocument notesDoc = null;
             string strEmailID = "";
             string strMsg = String.Empty;
             string strEMLpath = string.Empty;
@@ -182,8 +182,6 @@ namespace TORTEZA.NSFReader
                 objmail = new SysMsgItems.Mail();
 
                 m_objMode = p_objMode;
-
-                var tempFolderID = p_objFolderId.m_strFolderID;
 
                 objAttachOptions = p_AttachFilterObj;
 
@@ -211,11 +209,11 @@ namespace TORTEZA.NSFReader
                 m_folderCount = 0;
                 if (objNotesFolder.AllEntries.Count > 0)
                 {
-                    docColl = objNotesFolder.GetFirstDocument();
+                    notesDoc = objNotesFolder.GetFirstDocument();
                     //Updating Total File count
                     m_folderCount = objNotesFolder.AllEntries.Count;
                     iFolderCnt = m_folderCount;
-                    m_objLogFile.LogError(CLASS_NAME, m, strFolderPath + " : " + m_folderCount);
+                    m_objLogFile.LogError(CLASS_NAME, methodName, strFolderPath + " : " + m_folderCount);
                     objLotusNotesReader = new SysToolsInternalLib.LotusNotesReaderClass();
                     if(m_ISDominoServer)
                         objLotusNotesReader.Initialize(m_strDominoServerName, m_strNSFName, m_strDominoClientPassword);
@@ -237,10 +235,10 @@ namespace TORTEZA.NSFReader
                             break;
                         m_CurrentItemCount++;
 
-                        if (docColl != null)
+                        if (notesDoc != null)
                         {
 
-                            String notesDocForm = (docColl.GetItemValue("Form") as object[])[0] as String;
+                            String notesDocForm = (notesDoc.GetItemValue("Form") as object[])[0] as String;
                             if ((notesDocForm == "") || (notesDocForm.ToUpper() == "MEMO") || (notesDocForm.ToUpper() == "REPLY")
                                 || (notesDocForm.ToUpper() == "RETURN RECEIPT") || (notesDocForm.ToUpper() == "PERSONAL STATIONERY") 
                                                                                 || (notesDocForm.ToUpper() == "BOOKMARK")
@@ -253,29 +251,29 @@ namespace TORTEZA.NSFReader
 
                                         DateTime readDate = DateTime.MinValue;
 
-                                        readDate = readDates(docColl, "DeliveredDate");
+                                        readDate = readDates(notesDoc, "DeliveredDate");
 
                                         if (readDate == DateTime.MinValue)
                                         {
-                                            readDate = readDates(docColl, "PostedDate");
+                                            readDate = readDates(notesDoc, "PostedDate");
                                         }
 
                                         if (readDate == DateTime.MinValue)
                                         {
-                                            readDate = (DateTime)docColl.Created;
+                                            readDate = (DateTime)notesDoc.Created;
                                         }
 
                                         if ((readDate.Date >= p_objFilter.ObjDateMailFrom.Date) && (readDate.Date <= p_objFilter.ObjDateMailTo.Date))
                                         {
-                                            objmail = AddMailTableData(attachDir, docColl, m_lotesNotesSession, p_objFilter, p_objFolderId,
+                                            objmail = AddMailTableData(attachDir, notesDoc, m_lotusNotesSession, p_objFilter, p_objFolderId,
                                             objAttachOptions, objLotusNotesReader);
 
                                         }
                                         else
                                         {
-                                            NotesDocument doctemp = docColl;
+                                            NotesDocument doctemp = notesDoc;
 
-                                            docColl = objNotesFolder.GetNextDocument(docColl);
+                                            notesDoc = objNotesFolder.GetNextDocument(notesDoc);
 
                                             Marshal.ReleaseComObject(doctemp);
                                             continue;
@@ -283,14 +281,14 @@ namespace TORTEZA.NSFReader
                                         }
                                     }
                                     else
-                                        objmail = AddMailTableData(attachDir, docColl, m_lotesNotesSession, p_objFilter, p_objFolderId,
+                                        objmail = AddMailTableData(attachDir, notesDoc, m_lotusNotesSession, p_objFilter, p_objFolderId,
                                        objAttachOptions, objLotusNotesReader);
                                 }
                                 else
                                 {
-                                    NotesDocument doctemp = docColl;
+                                    NotesDocument doctemp = notesDoc;
 
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
 
                                     Marshal.ReleaseComObject(doctemp);
                                     continue;
@@ -356,20 +354,20 @@ namespace TORTEZA.NSFReader
                                     if (p_objFilter.bIsCalFilter)
                                     {
                                         DateTime readDateOfAppt = DateTime.MinValue ;
-                                        readDateOfAppt = readDates(docColl, "STARTDATETIME");
+                                        readDateOfAppt = readDates(notesDoc, "STARTDATETIME");
                                         if (readDateOfAppt == DateTime.MinValue)
                                         {
-                                            readDateOfAppt = readDates(docColl, "StartDate");
+                                            readDateOfAppt = readDates(notesDoc, "StartDate");
                                         }
                                         if ((readDateOfAppt.Date >= p_objFilter.ObjDateCalFrom.Date) &&
                                             (readDateOfAppt.Date <= p_objFilter.ObjDateCalTo.Date))
                                         {
-                                            objCalAppts = addCalendarTableData_new(docColl, attachDir, p_objFolderId, p_objMode);
+                                            objCalAppts = addCalendarTableData_new(notesDoc, attachDir, p_objFolderId, p_objMode);
                                         }
                                         else
                                         {
-                                            var docTemp = docColl;
-                                            docColl = objNotesFolder.GetNextDocument(docColl);
+                                            var docTemp = notesDoc;
+                                            notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                             Marshal.ReleaseComObject(docTemp);
                                             continue;
 
@@ -377,14 +375,14 @@ namespace TORTEZA.NSFReader
                                     }
                                     else
                                     {
-                                        objCalAppts = addCalendarTableData_new(docColl, attachDir, p_objFolderId, p_objMode);
+                                        objCalAppts = addCalendarTableData_new(notesDoc, attachDir, p_objFolderId, p_objMode);
                                     }
 
                                 }
                                 else
                                 {
-                                    var docTemp = docColl;
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    var docTemp = notesDoc;
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                     Marshal.ReleaseComObject(docTemp);
                                     continue;
                                 }
@@ -415,15 +413,15 @@ namespace TORTEZA.NSFReader
                                     {
                                         DateTime readDatesTask = DateTime.MinValue;
 
-                                        readDatesTask = readDates(docColl, "STARTDATETIME");
+                                        readDatesTask = readDates(notesDoc, "STARTDATETIME");
 
                                         if ((readDatesTask.Date >= p_objFilter.ObjDateTaskFrom.Date) && (readDatesTask.Date <= p_objFilter.ObjDateTaskTo.Date))
                                         {
-                                            objTask = addToDoTableData(docColl, attachDir, p_objFolderId);                                           }
+                                            objTask = addToDoTableData(notesDoc, attachDir, p_objFolderId);                                           }
                                         else
                                         {
-                                            var docTemp = docColl;
-                                            docColl = objNotesFolder.GetNextDocument(docColl);
+                                            var docTemp = notesDoc;
+                                            notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                             Marshal.ReleaseComObject(docTemp);
                                             continue;
 
@@ -431,13 +429,13 @@ namespace TORTEZA.NSFReader
                                     }
                                     else
                                     {
-                                        objTask = addToDoTableData(docColl, attachDir, p_objFolderId);
+                                        objTask = addToDoTableData(notesDoc, attachDir, p_objFolderId);
                                     }
                                 }
                                 else
                                 {
-                                    var docTemp = docColl;
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    var docTemp = notesDoc;
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                     Marshal.ReleaseComObject(docTemp);
                                     continue;
                                 }
@@ -452,12 +450,12 @@ namespace TORTEZA.NSFReader
                             {
                                 if ((p_objFilter.ObjChkItem.bCkhContact) || (p_objFilter.ObjChkItem.bCkhAll))
                                 {
-                                    objContact = addContactTableData(docColl, attachDir, p_objFolderId, p_objMode);
+                                    objContact = addContactTableData(notesDoc, attachDir, p_objFolderId, p_objMode);
                                 }
                                 else
                                 {
-                                    var docTemp = docColl;
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    var docTemp = notesDoc;
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                     Marshal.ReleaseComObject(docTemp);
                                     continue;
                                 }
@@ -503,12 +501,12 @@ namespace TORTEZA.NSFReader
                             {
                                 if ((p_objFilter.ObjChkItem.bCkhContact) || (p_objFilter.ObjChkItem.bCkhAll))
                                 {
-                                    objDistAppts = addDistributionTableData(docColl, attachDir, p_objFolderId);
+                                    objDistList = addDistributionTableData(notesDoc, attachDir, p_objFolderId);
                                 }
                                 else
                                 {
-                                    var docTemp = docColl;
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    var docTemp = notesDoc;
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                     Marshal.ReleaseComObject(docTemp);
                                     continue;
                                 }
@@ -516,27 +514,27 @@ namespace TORTEZA.NSFReader
                                 {
                                     if (p_FolderPath == "($Meetings)")
                                     {
-                                        objDistAppts.FolderPath = "Calendar";
+                                        objDistList.FolderPath = "Calendar";
                                     }
                                     if (p_FolderPath == "($People)")
                                     {
-                                        objDistAppts.FolderPath = "Contacts";
+                                        objDistList.FolderPath = "Contacts";
                                     }
                                 }
                                 else
                                 {
-                                    objDistAppts.FolderPath = p_FolderPath;
+                                    objDistList.FolderPath = p_FolderPath;
                                 }
-                                if (objDistAppts.FolderPath.Contains("($") && objDistAppts.FolderPath.Contains(")"))
+                                if (objDistList.FolderPath.Contains("($") && objDistList.FolderPath.Contains(")"))
                                 {
-                                    objDistAppts.FolderPath = objDistAppts.FolderPath.TrimEnd(')');
-                                    objDistAppts.FolderPath = objDistAppts.FolderPath.TrimStart('(');
-                                    objDistAppts.FolderPath = objDistAppts.FolderPath.TrimStart('$');
+                                    objDistList.FolderPath = objDistList.FolderPath.TrimEnd(')');
+                                    objDistList.FolderPath = objDistList.FolderPath.TrimStart('(');
+                                    objDistList.FolderPath = objDistList.FolderPath.TrimStart('$');
                                 }
-                                objDistAppts.FolderPath = MAILBOX_PATH_SEP + m_MailBoxName + @"\" + objDistAppts.FolderPath + @"\";
+                                objDistList.FolderPath = MAILBOX_PATH_SEP + m_MailBoxName + @"\" + objDistList.FolderPath + @"\";
                                 if (distListFound != null)
                                 {
-                                    distListFound(objDistAppts);
+                                    distListFound(objDistList);
                                 }
                                 iItemCtr++;
 
@@ -549,27 +547,27 @@ namespace TORTEZA.NSFReader
                                     {
                                         DateTime readJournalDate = new DateTime();
 
-                                        readJournalDate = readDates(docColl, "DiaryDate");
+                                        readJournalDate = readDates(notesDoc, "DiaryDate");
 
                                         if ((readJournalDate.Date >= p_objFilter.ObjDateJournalFrom.Date) && (readJournalDate.Date <= p_objFilter.ObjDateJournalTo.Date))
                                         {
-                                            objJournal = addJournalTableData(docColl, attachDir, p_objFolderId);
+                                            objJournal = addJournalTableData(notesDoc, attachDir, p_objFolderId);
                                                                                     }
                                         else
                                         {
-                                            var docTemp = docColl;
-                                            docColl = objNotesFolder.GetNextDocument(docColl);
+                                            var docTemp = notesDoc;
+                                            notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                             Marshal.ReleaseComObject(docTemp);
                                             continue;
                                         }
                                     }
                                     else
-                                        objJournal = addJournalTableData(docColl, attachDir, p_objFolderId);
+                                        objJournal = addJournalTableData(notesDoc, attachDir, p_objFolderId);
                                 }
                                 else
                                 {
-                                    var docTemp = docColl;
-                                    docColl = objNotesFolder.GetNextDocument(docColl);
+                                    var docTemp = notesDoc;
+                                    notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                                     Marshal.ReleaseComObject(docTemp);
                                     continue;
                                 }
@@ -586,8 +584,8 @@ namespace TORTEZA.NSFReader
                             percentCallback(calcPercent);
                         }
 
-                        NotesDocument docTemp1 = docColl;
-                        docColl = objNotesFolder.GetNextDocument(docColl);
+                        NotesDocument docTemp1 = notesDoc;
+                        notesDoc = objNotesFolder.GetNextDocument(notesDoc);
                         Marshal.ReleaseComObject(docTemp1);
                         docTemp1 = null;
                     }
@@ -599,7 +597,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, m + " [Main Method] :", ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName + " [Main Method] :", ex);
             }
             finally
             {
@@ -720,7 +718,7 @@ namespace TORTEZA.NSFReader
         [MethodImpl(MethodImplOptions.NoInlining)]//Silent Exception 
         public int CalculatePercent(int p_intCurrentCount, int p_intTotalCount)
         {
-            string p = "CalculatePercent()";
+            string methodName = "CalculatePercent()";
             int intPercent = 0;
             try
             {
@@ -731,19 +729,19 @@ namespace TORTEZA.NSFReader
                 else
                 {
 
-                    m_objLogFile.LogDebug(p + " throw new divide-by-Zero-Exception");
+                    m_objLogFile.LogDebug(methodName + " throw new divide-by-Zero-Exception");
                 }
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, p, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
             return intPercent;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]//Silent functions 
         public void ReturnFolderID(string p_strKey, SysMsgItems.MailboxID p_objMailBoxID, ref Dictionary<string, SysMsgItems.FolderID> p_objFoldDic)
         {
-            string m = "ReturnFolderID";
+            string methodName = "ReturnFolderID";
             SysMsgItems.FolderID objFolderID = null;
             NotesView objNotesView = null;
 
@@ -757,7 +755,7 @@ namespace TORTEZA.NSFReader
                     }
                     catch (Exception ex)
                     {
-                        m_objLogFile.LogError(CLASS_NAME, m, ex);
+                        m_objLogFile.LogError(CLASS_NAME, methodName, ex);
                         objNotesView = null;
                     }
                 }
@@ -772,7 +770,7 @@ namespace TORTEZA.NSFReader
                     catch (Exception ex)
                     {
                         m_objLogFile.LogDebug("getting problem while get count of " + objNotesView.Name + " folder");
-                        m_objLogFile.LogError(CLASS_NAME, m, ex);
+                        m_objLogFile.LogError(CLASS_NAME, methodName, ex);
                     }
 
                     string tempFolderID = Guid.NewGuid().ToString();
@@ -783,7 +781,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, m, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
             finally
             {
@@ -798,7 +796,7 @@ namespace TORTEZA.NSFReader
         [MethodImpl(MethodImplOptions.NoInlining)]//Silent functions
         public void ReturnFolderID(string p_strKey, SysMsgItems.MailboxID p_objMailBoxID, ref Dictionary<string, SysMsgItems.FolderID> p_objFoldDic, SysMsgItems.FolderType p_FolderType)
         {
-            string m = "ReturnFolderID";
+            string methodName = "ReturnFolderID";
             SysMsgItems.FolderID objFolderID = null;
             NotesView objNotesView = null;
 
@@ -821,7 +819,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, m, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
         }
 
@@ -829,7 +827,7 @@ namespace TORTEZA.NSFReader
 
         private string getFormattedID(string p_strEmailID)
         {
-            string m = "getFormattedID()";
+            string methodName = "getFormattedID()";
             try
             {
 
@@ -845,7 +843,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, m, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
             return p_strEmailID;
         }
@@ -853,7 +851,7 @@ namespace TORTEZA.NSFReader
 
         private string getDeliveryPriority(string p_strDelivery)
         {
-            string m = "getDeliveryPriority()";
+            string methodName = "getDeliveryPriority()";
             string strPriority = "1"; //3-Low, 2-Medium, 1-High
             try
             {
@@ -876,7 +874,7 @@ namespace TORTEZA.NSFReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, m, ex);
+                m_objLogFile.LogError(CLASS_NAME, methodName, ex);
             }
             return strPriority;
         }
@@ -886,7 +884,7 @@ namespace TORTEZA.NSFReader
 
         private string readAttribute(NotesDocument p_objNotesMailDoc, string p_strkey)
         {
-            string m = "readAttribute()";
+            string methodName = "readAttribute()";
             string strValue = string.Empty;
 
             try
@@ -902,7 +900,7 @@ namespace TORTEZA.NSFReader
                 strValue = "";
                 if (p_strkey != "CopyTo") //CopyTo is the optional key
                 {
-                    m_objLogFile.LogError(CLASS_NAME, m + "[" + p_strkey + "]", ex);
+                    m_objLogFile.LogError(CLASS_NAME, methodName + "[" + p_strkey + "]", ex);
                 }
             }
             return strValue;

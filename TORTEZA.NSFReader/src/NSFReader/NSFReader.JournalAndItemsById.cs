@@ -273,7 +273,7 @@ namespace TORTEZA.NSFReader
                    if(arrAttachments==null || arrAttachments.Count==0) 
                     {
                         ReadDXLClass objReadDXL = new ReadDXLClass();
-                        arrAttachments = objReadDXL.SaveAttachment(m_lotesNotesSession, p_objJournalDoc, p_strAttachPath, "");
+                        arrAttachments = objReadDXL.SaveAttachment(m_lotusNotesSession, p_objJournalDoc, p_strAttachPath, "");
                      }
                 }
 
@@ -311,7 +311,7 @@ namespace TORTEZA.NSFReader
                 objMailDocument = m_objNotesDB.GetDocumentByID(strTemp);
                 if (objMailDocument != null)
                 {
-                    objReturnMail = AddMailTableData(strAttachPath, objMailDocument, m_lotesNotesSession, p_bIsHtml, p_objNotesReader, objFolderID, null);
+                    objReturnMail = AddMailTableData(strAttachPath, objMailDocument, m_lotusNotesSession, p_bIsHtml, p_objNotesReader, objFolderID, null);
                 }
 
                 // raise the event indicating that we have found a new item

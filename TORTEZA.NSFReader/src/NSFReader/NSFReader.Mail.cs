@@ -17,7 +17,7 @@ namespace TORTEZA.NSFReader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private TORTEZA.SysMessagingItems.Mail AddMailTableData(string p_strAttachPath,
         NotesDocument p_objCurrentDoc,
-        NotesSession p_objLotesSession,
+        NotesSession p_objLotusSession,
         Filter p_objFilter,
         TORTEZA.SysMessagingItems.FolderID p_objFolderId,
         TORTEZA.MailExaminerCommon.AttachFilterOptions p_AttachFilter,
@@ -448,7 +448,7 @@ namespace TORTEZA.NSFReader
                 string p_BodyItem = string.Empty, m_strBody = string.Empty;
                 Object p_isTruncated = 0;
                 object[] p_arrTemp1;
-                p_arrTemp1 = (object[])p_objLotesSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
+                p_arrTemp1 = (object[])p_objLotusSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
                 string m_flag = "";
                 try
                 {
@@ -481,7 +481,7 @@ namespace TORTEZA.NSFReader
                         else if (ar_attachment == null || ar_attachment.Count == 0)
                         {
                             m_objDXLAttachment = new ReadDXLClass();
-                            ar_attachment = m_objDXLAttachment.SaveAttachment(p_objLotesSession,
+                            ar_attachment = m_objDXLAttachment.SaveAttachment(p_objLotusSession,
                                                                                 p_objCurrentDoc,
                                                                                 p_strAttachPath,
                                                                                 p_strSubjectName);
@@ -492,7 +492,7 @@ namespace TORTEZA.NSFReader
                         if (p_arrTemp1[0].ToString() == p_isTruncated.ToString() && m_flag.ToLower().Equals("true"))
                         {
                             m_objMyAttachment = new ReadDXLClass();
-                            ar_attachment = m_objMyAttachment.SaveAttachment(p_objLotesSession, p_objCurrentDoc, p_strAttachPath, p_strSubjectName);
+                            ar_attachment = m_objMyAttachment.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, p_strSubjectName);
                         }
                     }
                 }

@@ -19,7 +19,7 @@ namespace TORTEZA.NSFReader
     {
         #region Mails
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Mail AddMailTableData(string p_strAttachPath, NotesDocument p_objCurrentDoc, NotesSession p_objLotesSession, Boolean p_bIsHtml, LotusNotesReader p_objNotesReader, FolderID p_objFolderId, AttachFilterOptions p_AttachFilter)
+        private Mail AddMailTableData(string p_strAttachPath, NotesDocument p_objCurrentDoc, NotesSession p_objLotusSession, Boolean p_bIsHtml, LotusNotesReader p_objNotesReader, FolderID p_objFolderId, AttachFilterOptions p_AttachFilter)
         {
             string l_strMethodName = "AddMailTableData()";
             string subje = "";
@@ -417,7 +417,7 @@ namespace TORTEZA.NSFReader
                 l_objMail.Subject = l_objNSFProperties.Subject;
                 string l_strMessageBody = string.Empty;
                 object varIsDocTrunc=0;
-                object[] varArrayTruncRes = (object[])p_objLotesSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
+                object[] varArrayTruncRes = (object[])p_objLotusSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
                 string strisddXl="";
                 try
                 {
@@ -441,7 +441,7 @@ namespace TORTEZA.NSFReader
                     if (varArrayTruncRes[0].ToString()==varIsDocTrunc.ToString() && strisddXl.ToLower().Equals("true"))
                     {
                         ReadDXLClass dxlread = new ReadDXLClass();
-                        l_objAttachmentsHeaders=dxlread.SaveAttachment(p_objLotesSession, p_objCurrentDoc, p_strAttachPath, subje);
+                        l_objAttachmentsHeaders=dxlread.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, subje);
                     }
 
                 }

@@ -19,7 +19,7 @@ namespace TORTEZA.NSFReader
         static public Logger.ExceptionLogger m_objLogFile = new Logger.ExceptionLogger("NsfReader Class");
         public string CLASS_NAME = "NsfReader Class -> ";
 
-        static public Domino.NotesSession m_lotesNotesSession;
+        static public Domino.NotesSession m_lotusNotesSession;
         public Domino.NotesDatabase m_objNotesDB;
         private Hashtable m_objHashTimeZone = new Hashtable(StringComparer.OrdinalIgnoreCase);
         private ArrayList m_objListOfAppt = new ArrayList();
@@ -232,25 +232,25 @@ namespace TORTEZA.NSFReader
                 }
 
                 Type[] types = NLAssembly.GetTypes();
-                Type sesobj = null;
+                Type sessionType = null;
                 foreach (Type t in types)
                 {
                     if (t.Name == "NotesSessionClass")
                     {
-                        sesobj = t;
+                        sessionType = t;
                         break;
                     }
                 }
-                if (m_lotesNotesSession == null)
+                if (m_lotusNotesSession == null)
                 {
-                    m_lotesNotesSession = (Domino.NotesSession)Activator.CreateInstance(sesobj);
+                    m_lotusNotesSession = (Domino.NotesSession)Activator.CreateInstance(sessionType);
                     if (m_ISDominoServer || !string.IsNullOrEmpty(m_strDominoClientPassword))
                     {
-                        m_lotesNotesSession.Initialize(m_strDominoClientPassword);
+                        m_lotusNotesSession.Initialize(m_strDominoClientPassword);
                     }
                     else
                     {
-                        m_lotesNotesSession.Initialize(null);
+                        m_lotusNotesSession.Initialize(null);
                     }
                 }
             }
@@ -259,7 +259,7 @@ namespace TORTEZA.NSFReader
 
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, ex);
             }
-            return m_lotesNotesSession;
+            return m_lotusNotesSession;
 
         }
 
@@ -268,20 +268,20 @@ namespace TORTEZA.NSFReader
         private string str_LDAPreplace(string f_strEmailAddr)
         {
             string CLASS_METHOD = "str_LDAPreplace()";
-            string ln_temp1 = "";
+            string ln_strReplaced = "";
             try
             {
                 //to repalce space by '.'
-                char[] ln_temp = f_strEmailAddr.ToCharArray();
-                for (int j = 0; j < ln_temp.Length; j++)
+                char[] ln_chars = f_strEmailAddr.ToCharArray();
+                for (int j = 0; j < ln_chars.Length; j++)
                 {
-                    if (ln_temp[j] != ' ')
+                    if (ln_chars[j] != ' ')
                     {
-                        ln_temp1 = ln_temp1 + ln_temp[j];
+                        ln_strReplaced = ln_strReplaced + ln_chars[j];
                     }
                     else
                     {
-                        ln_temp1 = ln_temp1 + '.';
+                        ln_strReplaced = ln_strReplaced + '.';
                     }
                 }
             }
@@ -289,14 +289,14 @@ namespace TORTEZA.NSFReader
             {
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, objException);
             }
-            return ln_temp1;
+            return ln_strReplaced;
         }
 
         // to chech address with proper format i.e user@domain.com
         private string checkLDAPAddress(string f_strEmailAddress, bool p_bIsLDAP)
         {
             string CLASS_METHOD = "checkLDAPAddress()";
-            string ln_temp4 = "";
+            string ln_strAddress = "";
 
             try
             {
@@ -318,24 +318,24 @@ namespace TORTEZA.NSFReader
                             ln_strMailId = str_LDAPreplace(ln_strMailId);     //to repalce space by '.'
                             ln_strMailId = ln_strMailId + "@";
                             ln_strMailId = ln_strMailId + m_domainName;
-                            ln_temp4 = ln_temp4 + ln_strMailId;
+                            ln_strAddress = ln_strAddress + ln_strMailId;
                         }
                         else
                         {
-                            ln_temp4 = ln_temp4 + f_strEmailAddress;
+                            ln_strAddress = ln_strAddress + f_strEmailAddress;
                         }
                     }
                 }
                 else
                 {
-                    ln_temp4 = ln_temp4 + f_strEmailAddress;
+                    ln_strAddress = ln_strAddress + f_strEmailAddress;
                 }
             }
             catch (Exception objException)
             {
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, objException);
             }
-            return ln_temp4;
+            return ln_strAddress;
         }
 
         //Close Session()
@@ -355,7 +355,7 @@ namespace TORTEZA.NSFReader
                 catch (Exception)
                 {
                 }
-                m_lotesNotesSession = null;
+                m_lotusNotesSession = null;
 
             }
             catch (Exception)
@@ -373,15 +373,15 @@ namespace TORTEZA.NSFReader
 
             try
             {
-                if ((m_lotesNotesSession != null))
+                if ((m_lotusNotesSession != null))
                 {
                     if (m_ISDominoServer)
                     {
-                        m_objNotesDB = m_lotesNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
+                        m_objNotesDB = m_lotusNotesSession.GetDatabase(m_strDominoServerName, p_strFilePath, false);
                     }
                     else
                     {
-                        m_objNotesDB = m_lotesNotesSession.GetDatabase("", p_strFilePath, false);
+                        m_objNotesDB = m_lotusNotesSession.GetDatabase("", p_strFilePath, false);
                     }
                 }
 

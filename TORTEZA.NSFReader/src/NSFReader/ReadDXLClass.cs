@@ -30,7 +30,7 @@ namespace TORTEZA.NSFReader
         string m_strParagraph;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList SaveAttachment(NotesSession lotesNotesSession, NotesDocument CurDocInbox, string p_AttachmentPath, string Subject)
+        public ArrayList SaveAttachment(NotesSession lotusNotesSession, NotesDocument CurDocInbox, string p_AttachmentPath, string Subject)
         {
             string STR_FUNCTION_NAME = "SaveAttachment()";
             NotesDXLExporter objNotesDXLExporter;
@@ -41,7 +41,7 @@ namespace TORTEZA.NSFReader
             objAttachment = null;
             try
             {
-                objNotesDXLExporter = lotesNotesSession.CreateDXLExporter();
+                objNotesDXLExporter = lotusNotesSession.CreateDXLExporter();
                 objNotesDXLExporter.ConvertNotesbitmapsToGIF = true;
                 objNotesDXLExporter.OutputDOCTYPE = false;
                 str_dxlContent = objNotesDXLExporter.Export(CurDocInbox);
@@ -74,8 +74,8 @@ namespace TORTEZA.NSFReader
                                         }
                                         objAttachment.DisplayName = objNode.Attributes["name"].Value;
                                         objAttachment.FileName = objAttachment.DisplayName;
-                                        byte[] TmpStr;
-                                        TmpStr = Convert.FromBase64String(child.InnerText);
+                                        byte[] arrFileData;
+                                        arrFileData = Convert.FromBase64String(child.InnerText);
                                         string filePath = Path.Combine(p_AttachmentPath, Path.GetFileName(objNode.Attributes["name"].Value));
 
                                         String filenameWithoutExt = Path.GetFileNameWithoutExtension(objNode.Attributes["name"].Value);
@@ -88,9 +88,9 @@ namespace TORTEZA.NSFReader
                                             counter += 1;
                                         }
 
-                                        System.IO.File.WriteAllBytes(filePath, TmpStr);
+                                        System.IO.File.WriteAllBytes(filePath, arrFileData);
 
-                                        objAttachment.AsArray = TmpStr;
+                                        objAttachment.AsArray = arrFileData;
                                         objAttachment.PathName = filePath;
                                         arrAttachments.Add(objAttachment);
                                     }
@@ -117,12 +117,12 @@ namespace TORTEZA.NSFReader
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList createDXL(string OutputDirectory,NotesSession m_lotesNotesSession,
+        public ArrayList createDXL(string OutputDirectory,NotesSession p_objLotusNotesSession,
                                         NotesDocument CurDocInbox, out List<BodyStructure> objBodyList)
         {
             string STR_FUNCTION_NAME = "createDXL()";
             objBodyList = null;
-            //Create leotesDXLExporter object
+            //Create NotesDXLExporter object
             NotesDXLExporter objNotesDXLExporter;
             objNotesDXLExporter = null;
             string str_dxlContent = null;
@@ -130,7 +130,7 @@ namespace TORTEZA.NSFReader
             try
             {
                 m_tempIndex++;
-                objNotesDXLExporter = m_lotesNotesSession.CreateDXLExporter();
+                objNotesDXLExporter = p_objLotusNotesSession.CreateDXLExporter();
                 objNotesDXLExporter.ConvertNotesbitmapsToGIF = true;
                 objNotesDXLExporter.OutputDOCTYPE = false;
 
@@ -203,8 +203,8 @@ namespace TORTEZA.NSFReader
                         m_attachmentNames.Add(objNode.Attributes["name"].Value);
                 }
                     
-                XmlNodeList objNodes1 = objXMLDoc.GetElementsByTagName("item");
-                foreach (XmlNode node in objNodes1)
+                XmlNodeList objItemNodes = objXMLDoc.GetElementsByTagName("item");
+                foreach (XmlNode node in objItemNodes)
                 {
                     if (node.Attributes["name"].Value == "Body" )
                     {
@@ -538,17 +538,17 @@ namespace TORTEZA.NSFReader
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ArrayList GetInlineImages(NotesSession p_objLotesNotesSession, NotesDocument docMailDoc, string p_AttachmentPath)
+        public ArrayList GetInlineImages(NotesSession p_objLotusNotesSession, NotesDocument docMailDoc, string p_AttachmentPath)
         {
             string STR_FUNCTION_NAME = "GetInlineImages()";
-            //Create leotesDXLExporter object
+            //Create NotesDXLExporter object
             NotesDXLExporter objNotesDXLExporter;
             objNotesDXLExporter = null;
             string str_dxlContent = null;
             ArrayList listOfInlineImgs = new ArrayList();
             try
             {
-                objNotesDXLExporter = p_objLotesNotesSession.CreateDXLExporter();
+                objNotesDXLExporter = p_objLotusNotesSession.CreateDXLExporter();
                 objNotesDXLExporter.ConvertNotesbitmapsToGIF = true;
                 objNotesDXLExporter.OutputDOCTYPE = false;
 
@@ -662,7 +662,7 @@ namespace TORTEZA.NSFReader
                 objXMLDoc.LoadXml(str_dxlContent);
 
                 XmlNodeList objNodesList = objXMLDoc.GetElementsByTagName("gif");
-                XmlNodeList objNodesList1 = objXMLDoc.GetElementsByTagName("jpeg");
+                XmlNodeList objJpegNodes = objXMLDoc.GetElementsByTagName("jpeg");
                 foreach (XmlNode objNode in objNodesList)
                 {
                     if (objNode.Attributes["originalformat"].Value == "notesbitmap")
@@ -686,7 +686,7 @@ namespace TORTEZA.NSFReader
                     }
                 }
 
-                foreach (XmlNode objNode in objNodesList1)
+                foreach (XmlNode objNode in objJpegNodes)
                 {
 
                     m_InlineImgCnt = m_InlineImgCnt + 1;
