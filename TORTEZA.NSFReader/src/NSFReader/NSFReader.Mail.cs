@@ -23,442 +23,442 @@ namespace TORTEZA.NSFReader
         TORTEZA.MailExaminerCommon.AttachFilterOptions p_AttachFilter,
         SysToolsInternalLib.LotusNotesReaderClass p_objNotesReader)
         {
-            AttachFilterOptions m_objAttachFilter;
+            AttachFilterOptions objAttachFilter;
             string METHOD_NAME = "AddMailTableData";
-            string p_strSubjectName = "";
-            ArrayList m_arrDocLinks = null;
-            bool bSavesHasChanges = false;
-            NSFProperties m_objMeetings1 = new NSFProperties();
-            Mail m_objMail1 = new Mail();
-            short p_readStatus = 0;
-            bool p_objFilter_isHTML = p_objFilter.bIsHTML;
+            string strSubjectName = "";
+            ArrayList arrDocLinks = null;
+            bool bIsDeleted = false;
+            NSFProperties objNSFProperties = new NSFProperties();
+            Mail objMail = new Mail();
+            short readStatus = 0;
+            bool bFilterIsHTML = p_objFilter.bIsHTML;
             try
             {
-                MailID p_objMailID;
-                object[] p_arrTableVal;
-                ReadDXLClass m_objDXLAttachment, m_objMyAttachment;
-                string readerId = Guid.NewGuid().ToString();
-                m_objMail1.m_objCustomPropertiesHash = new Hashtable();
-                m_objMail1.m_objIPMClassType = TORTEZA.SysMessagingItems.IPMClassType.Appointment;
-                m_objAttachFilter = p_AttachFilter;
-                p_objMailID = new MailID(p_objFolderId.m_objMailboxId.m_strReaderID, p_objFolderId.m_objMailboxId.m_strMailboxID, p_objFolderId.m_strFolderID, readerId);
-                string p_strNoteId = p_objCurrentDoc.NoteID;
-                m_objMail1.m_objMailID = p_objMailID;
-                Domino.NotesItem p_objItem;
+                MailID objMailID;
+                object[] arrItems;
+                ReadDXLClass objDXLAttachment, objDXLReader;
+                string strMailID = Guid.NewGuid().ToString();
+                objMail.m_objCustomPropertiesHash = new Hashtable();
+                objMail.m_objIPMClassType = TORTEZA.SysMessagingItems.IPMClassType.Appointment;
+                objAttachFilter = p_AttachFilter;
+                objMailID = new MailID(p_objFolderId.m_objMailboxId.m_strReaderID, p_objFolderId.m_objMailboxId.m_strMailboxID, p_objFolderId.m_strFolderID, strMailID);
+                string strDocNoteId = p_objCurrentDoc.NoteID;
+                objMail.m_objMailID = objMailID;
+                Domino.NotesItem objFirstItem;
                 /// Mail subject
-                m_objMeetings1.Subject = readAttribute(p_objCurrentDoc, "Subject");
-                p_strSubjectName = m_objMeetings1.Subject;
-                m_objMail1.Subject = m_objMeetings1.Subject;
+                objNSFProperties.Subject = readAttribute(p_objCurrentDoc, "Subject");
+                strSubjectName = objNSFProperties.Subject;
+                objMail.Subject = objNSFProperties.Subject;
                 /// Fetching IsDelated value
                 try
                 {
-                    bSavesHasChanges = p_objCurrentDoc.IsDeleted;
-                    m_objMeetings1.IsDeleted = bSavesHasChanges;
+                    bIsDeleted = p_objCurrentDoc.IsDeleted;
+                    objNSFProperties.IsDeleted = bIsDeleted;
                 }
-                catch (Exception e3)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[IsDeleted] :", e3);
+                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[IsDeleted] :", ex);
                 }
                 /// Sender Mail
-                string p_strSenderTemp = null;
+                string strSenderTemp = null;
                 if (!string.IsNullOrEmpty(readAttribute(p_objCurrentDoc, "From")))
                 {
-                    p_strSenderTemp = readAttribute(p_objCurrentDoc, "From");
+                    strSenderTemp = readAttribute(p_objCurrentDoc, "From");
                 }
                 else if (!string.IsNullOrEmpty(readAttribute(p_objCurrentDoc, "INetFrom")))
                 {
-                    p_strSenderTemp = readAttribute(p_objCurrentDoc, "INetFrom");
+                    strSenderTemp = readAttribute(p_objCurrentDoc, "INetFrom");
                 }
                 else if (!string.IsNullOrEmpty(readAttribute(p_objCurrentDoc, "AltFrom")))
                 {
-                    p_strSenderTemp = readAttribute(p_objCurrentDoc, "AltFrom");
+                    strSenderTemp = readAttribute(p_objCurrentDoc, "AltFrom");
                 }
-                if (!string.IsNullOrEmpty(p_strSenderTemp))
+                if (!string.IsNullOrEmpty(strSenderTemp))
                 {
-                    if (!p_strSenderTemp.Contains("CN=") && p_strSenderTemp.Contains("<") && p_strSenderTemp.Contains(">"))
+                    if (!strSenderTemp.Contains("CN=") && strSenderTemp.Contains("<") && strSenderTemp.Contains(">"))
                     {
-                        m_objMail1.SenderEmailAddress = getFormattedID(p_strSenderTemp);
-                        m_objMail1.SenderName = p_strSenderTemp.Replace("<" + m_objMail1.SenderEmailAddress + ">", "");
-                        m_objMeetings1.From = m_objMail1.SenderName;
-                        m_objMeetings1.FromAddr = m_objMail1.SenderEmailAddress;
+                        objMail.SenderEmailAddress = getFormattedID(strSenderTemp);
+                        objMail.SenderName = strSenderTemp.Replace("<" + objMail.SenderEmailAddress + ">", "");
+                        objNSFProperties.From = objMail.SenderName;
+                        objNSFProperties.FromAddr = objMail.SenderEmailAddress;
                     }
                     else
                     {
-                        p_strSenderTemp = getFormattedID(p_strSenderTemp);
-                        p_strSenderTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strSenderTemp);
-                        m_objMeetings1.From = p_strSenderTemp;
-                        m_objMeetings1.FromAddr = p_strSenderTemp;
-                        m_objMail1.SenderEmailAddress = p_strSenderTemp;
+                        strSenderTemp = getFormattedID(strSenderTemp);
+                        strSenderTemp = m_objSetSMTPFormat.checkLDAPAddress(strSenderTemp);
+                        objNSFProperties.From = strSenderTemp;
+                        objNSFProperties.FromAddr = strSenderTemp;
+                        objMail.SenderEmailAddress = strSenderTemp;
                     }
                 }
                 /// Confidential Tag
-                string p_strConfidential = string.Empty;
-                p_strConfidential = readAttribute(p_objCurrentDoc, "ConfidentialString");
-                m_objMeetings1.ConfidentialString = p_strConfidential;
-                m_objMail1.m_objCustomPropertiesHash.Add("ConfidentialString", p_strConfidential);
+                string strConfidential = string.Empty;
+                strConfidential = readAttribute(p_objCurrentDoc, "ConfidentialString");
+                objNSFProperties.ConfidentialString = strConfidential;
+                objMail.m_objCustomPropertiesHash.Add("ConfidentialString", strConfidential);
 
-                string p_strTemp = null;
-                string p_strSendToTemp = "", p_Inetsendto = null, p_Sendto = null, p_AltSendto = null, p_EnterSendTo = null;
+                string strTemp = null;
+                string strSendToTemp = "", strInetSendTo = null, strSendTo = null, strAltSendTo = null, strEnterSendTo = null;
                 try
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("InetSendTo")).Length > 0)
                     {
-                        System.Object p_obj = p_objCurrentDoc.GetItemValue("InetSendTo");
-                        p_Inetsendto = ((object[])p_obj)[0] as string;
-                        if (!string.IsNullOrEmpty(p_Inetsendto) && p_Inetsendto != ".")
+                        System.Object objInetSendTo = p_objCurrentDoc.GetItemValue("InetSendTo");
+                        strInetSendTo = ((object[])objInetSendTo)[0] as string;
+                        if (!string.IsNullOrEmpty(strInetSendTo) && strInetSendTo != ".")
                         {
-                            for (int arr_counter = 0; arr_counter < ((object[])p_obj).Length; arr_counter++)
+                            for (int arr_counter = 0; arr_counter < ((object[])objInetSendTo).Length; arr_counter++)
                             {
-                                p_strTemp = ((object[])p_objCurrentDoc.GetItemValue("InetSendTo"))[arr_counter] as string;
-                                if (!string.IsNullOrEmpty(p_strTemp) && p_strTemp != ".")
+                                strTemp = ((object[])p_objCurrentDoc.GetItemValue("InetSendTo"))[arr_counter] as string;
+                                if (!string.IsNullOrEmpty(strTemp) && strTemp != ".")
                                 {
-                                    p_strTemp = getFormattedID(p_strTemp);
-                                    p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strTemp);
-                                    p_strSendToTemp += p_strTemp + ";";
+                                    strTemp = getFormattedID(strTemp);
+                                    strTemp = m_objSetSMTPFormat.checkLDAPAddress(strTemp);
+                                    strSendToTemp += strTemp + ";";
                                 }
-                                p_strTemp = null;
+                                strTemp = null;
                             }
-                            if (!string.IsNullOrEmpty(p_strSendToTemp))
+                            if (!string.IsNullOrEmpty(strSendToTemp))
                             {
-                                p_strSendToTemp = p_strSendToTemp.TrimEnd(';');
+                                strSendToTemp = strSendToTemp.TrimEnd(';');
                             }
                         }
                         else
                         {
-                            p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "InetSendTo"));
-                            p_strSendToTemp = p_strTemp;
+                            strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "InetSendTo"));
+                            strSendToTemp = strTemp;
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strSendToTemp) || p_strSendToTemp == ".")
+                    if (string.IsNullOrEmpty(strSendToTemp) || strSendToTemp == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("SendTo")).Length > 0)
                         {
-                            object p_obj1 = p_objCurrentDoc.GetItemValue("SendTo");
-                            p_Sendto = ((object[])p_obj1)[0] as string;
-                            if (!string.IsNullOrEmpty(p_Sendto) && p_Sendto != ".")
+                            object objSendTo = p_objCurrentDoc.GetItemValue("SendTo");
+                            strSendTo = ((object[])objSendTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strSendTo) && strSendTo != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj1).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objSendTo).Length; arr_counter++)
                                 {
-                                    p_strTemp = ((object[])p_objCurrentDoc.GetItemValue("SendTo"))[arr_counter] as string;
-                                    if (p_strTemp != null)
+                                    strTemp = ((object[])p_objCurrentDoc.GetItemValue("SendTo"))[arr_counter] as string;
+                                    if (strTemp != null)
                                     {
-                                        p_strTemp = getFormattedID(p_strTemp);
-                                        p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strTemp);
-                                        p_strSendToTemp += p_strTemp + ";";
+                                        strTemp = getFormattedID(strTemp);
+                                        strTemp = m_objSetSMTPFormat.checkLDAPAddress(strTemp);
+                                        strSendToTemp += strTemp + ";";
                                     }
-                                    p_strTemp = null;
+                                    strTemp = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_strSendToTemp))
+                                if (!string.IsNullOrEmpty(strSendToTemp))
                                 {
-                                    p_strSendToTemp = p_strSendToTemp.TrimEnd(';');
+                                    strSendToTemp = strSendToTemp.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_strSendToTemp = getFormattedID(readAttribute(p_objCurrentDoc, "SendTo"));
-                                p_strSendToTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strSendToTemp);
+                                strSendToTemp = getFormattedID(readAttribute(p_objCurrentDoc, "SendTo"));
+                                strSendToTemp = m_objSetSMTPFormat.checkLDAPAddress(strSendToTemp);
                             }
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strSendToTemp) || p_strSendToTemp == ".")
+                    if (string.IsNullOrEmpty(strSendToTemp) || strSendToTemp == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("AltSendTo")).Length > 0)
                         {
-                            System.Object p_obj2 = p_objCurrentDoc.GetItemValue("AltSendTo");
-                            p_AltSendto = ((object[])p_obj2)[0] as string;
-                            if (!string.IsNullOrEmpty(p_AltSendto) && p_AltSendto != ".")
+                            System.Object objAltSendTo = p_objCurrentDoc.GetItemValue("AltSendTo");
+                            strAltSendTo = ((object[])objAltSendTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strAltSendTo) && strAltSendTo != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj2).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objAltSendTo).Length; arr_counter++)
                                 {
-                                    p_strTemp = ((object[])p_objCurrentDoc.GetItemValue("AltSendTo"))[arr_counter] as string;
-                                    if (!string.IsNullOrEmpty(p_strTemp) && p_strTemp != ".")
+                                    strTemp = ((object[])p_objCurrentDoc.GetItemValue("AltSendTo"))[arr_counter] as string;
+                                    if (!string.IsNullOrEmpty(strTemp) && strTemp != ".")
                                     {
-                                        p_strTemp = getFormattedID(p_strTemp);
-                                        p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strTemp);
-                                        p_strSendToTemp += p_strTemp + ";";
+                                        strTemp = getFormattedID(strTemp);
+                                        strTemp = m_objSetSMTPFormat.checkLDAPAddress(strTemp);
+                                        strSendToTemp += strTemp + ";";
                                     }
-                                    p_strTemp = null;
+                                    strTemp = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_strSendToTemp))
+                                if (!string.IsNullOrEmpty(strSendToTemp))
                                 {
-                                    p_strSendToTemp = p_strSendToTemp.TrimEnd(';');
+                                    strSendToTemp = strSendToTemp.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "AltSendTo"));
-                                p_strSendToTemp = p_strTemp;
+                                strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "AltSendTo"));
+                                strSendToTemp = strTemp;
                             }
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strSendToTemp) || p_strSendToTemp == ".")
+                    if (string.IsNullOrEmpty(strSendToTemp) || strSendToTemp == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("EnterSendTo")).Length > 0)
                         {
-                            System.Object p_obj3 = p_objCurrentDoc.GetItemValue("EnterSendTo");
-                            p_EnterSendTo = ((object[])p_obj3)[0] as string;
-                            if (!string.IsNullOrEmpty(p_EnterSendTo) && p_EnterSendTo != ".")
+                            System.Object objEnterSendTo = p_objCurrentDoc.GetItemValue("EnterSendTo");
+                            strEnterSendTo = ((object[])objEnterSendTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strEnterSendTo) && strEnterSendTo != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj3).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objEnterSendTo).Length; arr_counter++)
                                 {
-                                    p_strTemp = ((object[])p_objCurrentDoc.GetItemValue("EnterSendTo"))[arr_counter] as string;
-                                    if (!string.IsNullOrEmpty(p_strTemp) && p_strTemp != ".")
+                                    strTemp = ((object[])p_objCurrentDoc.GetItemValue("EnterSendTo"))[arr_counter] as string;
+                                    if (!string.IsNullOrEmpty(strTemp) && strTemp != ".")
                                     {
-                                        p_strTemp = getFormattedID(p_strTemp);
-                                        p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(p_strTemp);
-                                        p_strSendToTemp += p_strTemp + ";";
+                                        strTemp = getFormattedID(strTemp);
+                                        strTemp = m_objSetSMTPFormat.checkLDAPAddress(strTemp);
+                                        strSendToTemp += strTemp + ";";
                                     }
-                                    p_strTemp = null;
+                                    strTemp = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_strSendToTemp))
+                                if (!string.IsNullOrEmpty(strSendToTemp))
                                 {
-                                    p_strSendToTemp = p_strSendToTemp.TrimEnd(';');
+                                    strSendToTemp = strSendToTemp.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "EnterSendTo"));
-                                p_strSendToTemp = p_strTemp;
+                                strTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "EnterSendTo"));
+                                strSendToTemp = strTemp;
                             }
                         }
                     }
-                    m_objMeetings1.SendTo = p_strSendToTemp;
-                    m_objMail1.To = p_strSendToTemp;
+                    objNSFProperties.SendTo = strSendToTemp;
+                    objMail.To = strSendToTemp;
                 }
-                catch (Exception e5)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[SendTo] :", e5);
+                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[SendTo] :", ex);
                 }
-                string p_strCopyTo = "", p_temp = null, p_strCopy = null;
+                string strCopyTo = "", strCopyToTemp = null, strCopy = null;
                 try
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("InetCopyTo")).Length > 0)
                     {
-                        System.Object p_obj4 = p_objCurrentDoc.GetItemValue("InetCopyTo");
-                        p_strCopy = ((object[])p_obj4)[0] as string;
-                        if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
+                        System.Object objInetCopyTo = p_objCurrentDoc.GetItemValue("InetCopyTo");
+                        strCopy = ((object[])objInetCopyTo)[0] as string;
+                        if (!string.IsNullOrEmpty(strCopy) && strCopy != ".")
                         {
-                            for (int arr_counter = 0; arr_counter < ((object[])p_obj4).Length; arr_counter++)
+                            for (int arr_counter = 0; arr_counter < ((object[])objInetCopyTo).Length; arr_counter++)
                             {
-                                p_temp = ((object[])p_objCurrentDoc.GetItemValue("InetCopyTo"))[arr_counter] as string;
-                                if (!string.IsNullOrEmpty(p_temp) && p_temp != ".")
+                                strCopyToTemp = ((object[])p_objCurrentDoc.GetItemValue("InetCopyTo"))[arr_counter] as string;
+                                if (!string.IsNullOrEmpty(strCopyToTemp) && strCopyToTemp != ".")
                                 {
-                                    p_temp = getFormattedID(p_temp);
-                                    p_temp = m_objSetSMTPFormat.checkLDAPAddress(p_temp);
-                                    p_strCopyTo += p_temp + ";";
+                                    strCopyToTemp = getFormattedID(strCopyToTemp);
+                                    strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(strCopyToTemp);
+                                    strCopyTo += strCopyToTemp + ";";
                                 }
-                                p_temp = null;
+                                strCopyToTemp = null;
                             }
-                            if (!string.IsNullOrEmpty(p_strCopyTo))
+                            if (!string.IsNullOrEmpty(strCopyTo))
                             {
-                                p_strCopyTo = p_strCopyTo.TrimEnd(';');
+                                strCopyTo = strCopyTo.TrimEnd(';');
                             }
                         }
                         else
                         {
-                            p_temp = getFormattedID(readAttribute(p_objCurrentDoc, "InetCopyTo"));
-                            p_temp = m_objSetSMTPFormat.checkLDAPAddress(p_temp);
-                            p_strCopyTo = p_temp;
+                            strCopyToTemp = getFormattedID(readAttribute(p_objCurrentDoc, "InetCopyTo"));
+                            strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(strCopyToTemp);
+                            strCopyTo = strCopyToTemp;
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strCopyTo) || p_strCopyTo == ".")
+                    if (string.IsNullOrEmpty(strCopyTo) || strCopyTo == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("CopyTo")).Length > 0)
                         {
-                            System.Object p_obj5 = p_objCurrentDoc.GetItemValue("CopyTo");
-                            p_strCopy = ((object[])p_obj5)[0] as string;
-                            if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
+                            System.Object objCopyTo = p_objCurrentDoc.GetItemValue("CopyTo");
+                            strCopy = ((object[])objCopyTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strCopy) && strCopy != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj5).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objCopyTo).Length; arr_counter++)
                                 {
-                                    p_temp = ((object[])p_objCurrentDoc.GetItemValue("CopyTo"))[arr_counter] as string;
-                                    if (p_temp != null)
+                                    strCopyToTemp = ((object[])p_objCurrentDoc.GetItemValue("CopyTo"))[arr_counter] as string;
+                                    if (strCopyToTemp != null)
                                     {
-                                        p_temp = getFormattedID(p_temp);
-                                        p_temp = m_objSetSMTPFormat.checkLDAPAddress(p_temp);
-                                        p_strCopyTo += p_temp + ";";
+                                        strCopyToTemp = getFormattedID(strCopyToTemp);
+                                        strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(strCopyToTemp);
+                                        strCopyTo += strCopyToTemp + ";";
                                     }
-                                    p_temp = null;
+                                    strCopyToTemp = null;
                                 }
-                                if (p_strCopyTo != null && p_strCopyTo != "")
+                                if (strCopyTo != null && strCopyTo != "")
                                 {
-                                    p_strCopyTo = p_strCopyTo.TrimEnd(';');
+                                    strCopyTo = strCopyTo.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_temp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "CopyTo"));
-                                p_strCopyTo = p_temp;
+                                strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "CopyTo"));
+                                strCopyTo = strCopyToTemp;
                             }
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strCopyTo) || p_strCopyTo == ".")
+                    if (string.IsNullOrEmpty(strCopyTo) || strCopyTo == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("AltCopyTo")).Length > 0)
                         {
-                            System.Object p_obj6 = p_objCurrentDoc.GetItemValue("AltCopyTo");
-                            p_strCopy = ((object[])p_obj6)[0] as string;
-                            if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
+                            System.Object objAltCopyTo = p_objCurrentDoc.GetItemValue("AltCopyTo");
+                            strCopy = ((object[])objAltCopyTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strCopy) && strCopy != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj6).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objAltCopyTo).Length; arr_counter++)
                                 {
-                                    p_temp = ((object[])p_objCurrentDoc.GetItemValue("AltCopyTo"))[arr_counter] as string;
-                                    if (!string.IsNullOrEmpty(p_temp) && p_temp != ".")
+                                    strCopyToTemp = ((object[])p_objCurrentDoc.GetItemValue("AltCopyTo"))[arr_counter] as string;
+                                    if (!string.IsNullOrEmpty(strCopyToTemp) && strCopyToTemp != ".")
                                     {
-                                        p_temp = m_objSetSMTPFormat.checkLDAPAddress(p_temp);
-                                        p_strCopyTo += p_temp + ";";
+                                        strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(strCopyToTemp);
+                                        strCopyTo += strCopyToTemp + ";";
                                     }
-                                    p_temp = null;
+                                    strCopyToTemp = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_strCopyTo))
+                                if (!string.IsNullOrEmpty(strCopyTo))
                                 {
-                                    p_strCopyTo = p_strCopyTo.TrimEnd(';');
+                                    strCopyTo = strCopyTo.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_temp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "AltCopyTo"));
-                                p_strCopyTo = p_temp;
+                                strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "AltCopyTo"));
+                                strCopyTo = strCopyToTemp;
                             }
                         }
                     }
-                    if (string.IsNullOrEmpty(p_strCopyTo) || p_strCopyTo == ".")
+                    if (string.IsNullOrEmpty(strCopyTo) || strCopyTo == ".")
                     {
                         if (((object[])p_objCurrentDoc.GetItemValue("EnterCopyTo")).Length > 0)
                         {
-                            System.Object p_obj7 = p_objCurrentDoc.GetItemValue("EnterCopyTo");
-                            p_strCopy = ((object[])p_obj7)[0] as string;
-                            if (!string.IsNullOrEmpty(p_strCopy) && p_strCopy != ".")
+                            System.Object objEnterCopyTo = p_objCurrentDoc.GetItemValue("EnterCopyTo");
+                            strCopy = ((object[])objEnterCopyTo)[0] as string;
+                            if (!string.IsNullOrEmpty(strCopy) && strCopy != ".")
                             {
-                                for (int arr_counter = 0; arr_counter < ((object[])p_obj7).Length; arr_counter++)
+                                for (int arr_counter = 0; arr_counter < ((object[])objEnterCopyTo).Length; arr_counter++)
                                 {
-                                    p_temp = ((object[])p_objCurrentDoc.GetItemValue("EnterCopyTo"))[arr_counter] as string;
-                                    if (!string.IsNullOrEmpty(p_temp) && p_temp != ".")
+                                    strCopyToTemp = ((object[])p_objCurrentDoc.GetItemValue("EnterCopyTo"))[arr_counter] as string;
+                                    if (!string.IsNullOrEmpty(strCopyToTemp) && strCopyToTemp != ".")
                                     {
-                                        p_temp = m_objSetSMTPFormat.checkLDAPAddress(p_temp);
-                                        p_strCopyTo += p_temp + ";";
+                                        strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(strCopyToTemp);
+                                        strCopyTo += strCopyToTemp + ";";
                                     }
-                                    p_temp = null;
+                                    strCopyToTemp = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_strCopyTo))
+                                if (!string.IsNullOrEmpty(strCopyTo))
                                 {
-                                    p_strCopyTo = p_strCopyTo.TrimEnd(';');
+                                    strCopyTo = strCopyTo.TrimEnd(';');
                                 }
                             }
                             else
                             {
-                                p_temp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "EnterCopyTo"));
-                                p_strCopyTo = p_temp;
+                                strCopyToTemp = m_objSetSMTPFormat.checkLDAPAddress(readAttribute(p_objCurrentDoc, "EnterCopyTo"));
+                                strCopyTo = strCopyToTemp;
                             }
                         }
                     }
-                    if (!string.IsNullOrEmpty(p_strCopyTo))
+                    if (!string.IsNullOrEmpty(strCopyTo))
                     {
-                        p_strCopyTo = p_strCopyTo.Trim('.');
+                        strCopyTo = strCopyTo.Trim('.');
                     }
-                    m_objMeetings1.CopyTo = p_strCopyTo;
-                    m_objMail1.CC = p_strCopyTo;
+                    objNSFProperties.CopyTo = strCopyTo;
+                    objMail.CC = strCopyTo;
                 }
-                catch (Exception e6)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[CopyTo] :", e6);
+                    m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "[CopyTo] :", ex);
                 }
                 /// BCC Mail
-                string p_bCopyTo = null;
-                string p_bccTo = null, p_bccto1 = null;
+                string strBlindCopyTo = null;
+                string strBccTo = null, strBcc = null;
 
                 try
                 {
                     if (((object[])p_objCurrentDoc.GetItemValue("BlindCopyTo")).Length > 0)
                     {
-                        System.Object p_obj8 = p_objCurrentDoc.GetItemValue("BlindCopyTo");
-                        p_bccTo = ((object[])p_obj8)[0] as string;
-                        if (!string.IsNullOrEmpty(p_bccTo) && p_bccTo != ".")
+                        System.Object objBlindCopyTo = p_objCurrentDoc.GetItemValue("BlindCopyTo");
+                        strBccTo = ((object[])objBlindCopyTo)[0] as string;
+                        if (!string.IsNullOrEmpty(strBccTo) && strBccTo != ".")
                         {
-                            for (int arr_counter = 0; arr_counter < ((object[])p_obj8).Length; arr_counter++)
+                            for (int arr_counter = 0; arr_counter < ((object[])objBlindCopyTo).Length; arr_counter++)
                             {
-                                p_bccto1 = ((object[])p_objCurrentDoc.GetItemValue("BlindCopyTo"))[arr_counter] as string;
-                                if (!string.IsNullOrEmpty(p_bccto1) && p_bccto1 != ".")
+                                strBcc = ((object[])p_objCurrentDoc.GetItemValue("BlindCopyTo"))[arr_counter] as string;
+                                if (!string.IsNullOrEmpty(strBcc) && strBcc != ".")
                                 {
-                                    p_bccto1 = m_objSetSMTPFormat.checkLDAPAddress(p_bccto1);
-                                    p_bCopyTo += p_bccto1 + ";";
+                                    strBcc = m_objSetSMTPFormat.checkLDAPAddress(strBcc);
+                                    strBlindCopyTo += strBcc + ";";
                                 }
-                                p_bccto1 = null;
+                                strBcc = null;
                             }
-                            if (!string.IsNullOrEmpty(p_bCopyTo))
+                            if (!string.IsNullOrEmpty(strBlindCopyTo))
                             {
-                                p_bCopyTo = p_bCopyTo.TrimEnd(';');
+                                strBlindCopyTo = strBlindCopyTo.TrimEnd(';');
                             }
                             else
                             {
-                                p_bCopyTo = "";
+                                strBlindCopyTo = "";
                             }
                         }
                         else
                         {
-                            p_bCopyTo = readAttribute(p_objCurrentDoc, "EnterBlindCopyTo");
-                            if (!string.IsNullOrEmpty(p_bCopyTo) && p_bCopyTo != ".")
+                            strBlindCopyTo = readAttribute(p_objCurrentDoc, "EnterBlindCopyTo");
+                            if (!string.IsNullOrEmpty(strBlindCopyTo) && strBlindCopyTo != ".")
                             {
-                                p_bCopyTo = "";
+                                strBlindCopyTo = "";
                                 for (int arr_counter = 0; arr_counter < ((object[])p_objCurrentDoc.GetItemValue("EnterBlindCopyTo")).Length; arr_counter++)
                                 {
-                                    p_bccto1 = ((object[])p_objCurrentDoc.GetItemValue("EnterBlindCopyTo"))[arr_counter] as string;
-                                    if (!string.IsNullOrEmpty(p_bccto1) && p_bccto1 != ".")
+                                    strBcc = ((object[])p_objCurrentDoc.GetItemValue("EnterBlindCopyTo"))[arr_counter] as string;
+                                    if (!string.IsNullOrEmpty(strBcc) && strBcc != ".")
                                     {
-                                        p_bccto1 = m_objSetSMTPFormat.checkLDAPAddress(p_bccto1);
-                                        p_bCopyTo += p_bccto1 + ";";
+                                        strBcc = m_objSetSMTPFormat.checkLDAPAddress(strBcc);
+                                        strBlindCopyTo += strBcc + ";";
                                     }
-                                    p_bccto1 = null;
+                                    strBcc = null;
                                 }
-                                if (!string.IsNullOrEmpty(p_bCopyTo))
+                                if (!string.IsNullOrEmpty(strBlindCopyTo))
                                 {
-                                    p_bCopyTo = p_bCopyTo.TrimEnd(';');
+                                    strBlindCopyTo = strBlindCopyTo.TrimEnd(';');
                                 }
                                 else
                                 {
-                                    p_bCopyTo = "";
+                                    strBlindCopyTo = "";
                                 }
                             }
                         }
                     }
                     else
                     {
-                        p_bCopyTo = "";
+                        strBlindCopyTo = "";
                     }
-                    m_objMeetings1.BlindCopyTo = p_bCopyTo;
-                    m_objMeetings1.EnterBlindCopyTo = p_bCopyTo;
-                    m_objMail1.BCC = p_bCopyTo;
+                    objNSFProperties.BlindCopyTo = strBlindCopyTo;
+                    objNSFProperties.EnterBlindCopyTo = strBlindCopyTo;
+                    objMail.BCC = strBlindCopyTo;
                 }
-                catch (Exception e7)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + "[BlindCopyTo] :", e7);
+                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + "[BlindCopyTo] :", ex);
                 }
                 /// Size
-                int p_sizeKB;
+                int sizeKB;
                 try
                 {
-                    m_objMeetings1.Size = p_objCurrentDoc.Size + " KB";///Mails to show in Kb
-                    m_objMail1.Size = p_objCurrentDoc.Size;
+                    objNSFProperties.Size = p_objCurrentDoc.Size + " KB";///Mails to show in Kb
+                    objMail.Size = p_objCurrentDoc.Size;
                 }
-                catch (System.Exception e8)
+                catch (System.Exception ex)
                 {
-                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + "[Size] :", e8);
+                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + "[Size] :", ex);
                 }
 
-                string p_BodyItem = string.Empty, m_strBody = string.Empty;
-                Object p_isTruncated = 0;
-                object[] p_arrTemp1;
-                p_arrTemp1 = (object[])p_objLotusSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
-                string m_flag = "";
+                string strBodyItem = string.Empty, strBody = string.Empty;
+                Object objIsTruncated = 0;
+                object[] arrTruncated;
+                arrTruncated = (object[])p_objLotusSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
+                string strDXLAttachment = "";
                 try
                 {
-                    m_flag = System.Configuration.ConfigurationManager.AppSettings["DXLAttachment"].ToString();
+                    strDXLAttachment = System.Configuration.ConfigurationManager.AppSettings["DXLAttachment"].ToString();
                 }
                 catch
                 {
-                    m_flag = "";
+                    strDXLAttachment = "";
                 }
-                if (m_objMail1.Size >= 100000000 && p_objCurrentDoc.HasItem("$File"))
+                if (objMail.Size >= 100000000 && p_objCurrentDoc.HasItem("$File"))
                 {
                     p_objFilter.bIsHTML = false;
                 }
@@ -467,62 +467,62 @@ namespace TORTEZA.NSFReader
                 {
                     if (!p_objFilter.bIsHTML)
                     {
-                        p_arrTableVal = p_objCurrentDoc.Items as object[];
-                        p_objItem = p_arrTableVal[0] as Domino.NotesItem;
-                        if (p_objItem != null)
+                        arrItems = p_objCurrentDoc.Items as object[];
+                        objFirstItem = arrItems[0] as Domino.NotesItem;
+                        if (objFirstItem != null)
                         {
                             ar_attachment = getAttachments(p_objCurrentDoc,
                                                                 p_strAttachPath,
                                                                 p_objFolderId.m_strFolderID,
                                                                 p_objFolderId.m_objMailboxId.m_strMailboxID,
-                                                                p_objMailID.m_strMailID,
+                                                                objMailID.m_strMailID,
                                                                 TORTEZA.SysMessagingItems.IPMClassType.IPM_Note);
                         }
                         else if (ar_attachment == null || ar_attachment.Count == 0)
                         {
-                            m_objDXLAttachment = new ReadDXLClass();
-                            ar_attachment = m_objDXLAttachment.SaveAttachment(p_objLotusSession,
+                            objDXLAttachment = new ReadDXLClass();
+                            ar_attachment = objDXLAttachment.SaveAttachment(p_objLotusSession,
                                                                                 p_objCurrentDoc,
                                                                                 p_strAttachPath,
-                                                                                p_strSubjectName);
+                                                                                strSubjectName);
                         }
                     }
                     else
                     {
-                        if (p_arrTemp1[0].ToString() == p_isTruncated.ToString() && m_flag.ToLower().Equals("true"))
+                        if (arrTruncated[0].ToString() == objIsTruncated.ToString() && strDXLAttachment.ToLower().Equals("true"))
                         {
-                            m_objMyAttachment = new ReadDXLClass();
-                            ar_attachment = m_objMyAttachment.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, p_strSubjectName);
+                            objDXLReader = new ReadDXLClass();
+                            ar_attachment = objDXLReader.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, strSubjectName);
                         }
                     }
                 }
-                m_objMeetings1.Attachmentlist = ar_attachment;
+                objNSFProperties.Attachmentlist = ar_attachment;
   
                 if (p_objFilter.bIsHTML)
                 {
                     /// IsHtml
                     try
                     {
-                        string m_strnoteid = p_objCurrentDoc.NoteID;
-                        int m_intnoteid = Int32.Parse(m_strnoteid, NumberStyles.HexNumber);
+                        string strNoteId = p_objCurrentDoc.NoteID;
+                        int intNoteId = Int32.Parse(strNoteId, NumberStyles.HexNumber);
                         try
                         {
-                            p_objNotesReader.AddBodyNAttachments(m_intnoteid);
+                            p_objNotesReader.AddBodyNAttachments(intNoteId);
                         }
-                        catch (Exception e9)
+                        catch (Exception ex)
                         {
-                            if (!string.IsNullOrEmpty(m_objMeetings1.Subject))
+                            if (!string.IsNullOrEmpty(objNSFProperties.Subject))
                             {
-                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "AddBodyNAttachments: " + m_objMeetings1.Subject + "-> ", e9);
+                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "AddBodyNAttachments: " + objNSFProperties.Subject + "-> ", ex);
                             }
                             else
                             {
-                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "AddBodyNAttachments: -> ", e9);
+                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + "AddBodyNAttachments: -> ", ex);
                             }
                         }
                         try
                         {
-                            p_objNotesReader.GetUnReadStatus(m_intnoteid, ref p_readStatus);
+                            p_objNotesReader.GetUnReadStatus(intNoteId, ref readStatus);
                         }
                         catch (Exception)
                         {
@@ -531,74 +531,74 @@ namespace TORTEZA.NSFReader
                         {
                             m_objLogFile.LogDebug(METHOD_NAME + p_objNotesReader.ErrorMsg);
                         }
-                        m_objMeetings1.EmlPath = p_objNotesReader.EmlPath;
+                        objNSFProperties.EmlPath = p_objNotesReader.EmlPath;
                     }
-                    catch (Exception e10)
+                    catch (Exception ex)
                     {
-                        m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [HTML formatting] :", e10);
-                        m_objLogFile.LogDebug("[HTML formatting] :: " + p_strSubjectName.ToString());
+                        m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [HTML formatting] :", ex);
+                        m_objLogFile.LogDebug("[HTML formatting] :: " + strSubjectName.ToString());
                     }
                 }
                 else
                 {
                     /// Read Status
-                    string m_strnoteid = p_objCurrentDoc.NoteID;
-                    int m_intnoteid = Int32.Parse(m_strnoteid, NumberStyles.HexNumber);
+                    string strNoteId = p_objCurrentDoc.NoteID;
+                    int intNoteId = Int32.Parse(strNoteId, NumberStyles.HexNumber);
                     try
                     {
                         if (p_objNotesReader != null)
                         {
                             try
                             {
-                                p_objNotesReader.GetUnReadStatus(m_intnoteid, ref p_readStatus);
+                                p_objNotesReader.GetUnReadStatus(intNoteId, ref readStatus);
                             }
-                            catch (Exception e11)
+                            catch (Exception ex)
                             {
-                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Read Status] :", e11);
-                                m_objLogFile.LogDebug("[Read Status] :: " + p_strSubjectName.ToString());
+                                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Read Status] :", ex);
+                                m_objLogFile.LogDebug("[Read Status] :: " + strSubjectName.ToString());
                             }
                         }
                     }
-                    catch (Exception e11)
+                    catch (Exception ex)
                     {
-                        m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Read Status] :", e11);
-                        m_objLogFile.LogDebug("[Read Status] :: " + p_strSubjectName.ToString());
+                        m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Read Status] :", ex);
+                        m_objLogFile.LogDebug("[Read Status] :: " + strSubjectName.ToString());
                     }
 
                     /// Body
-                    m_strBody = readAttribute(p_objCurrentDoc, "Body");
-                    if (m_strBody == "")
+                    strBody = readAttribute(p_objCurrentDoc, "Body");
+                    if (strBody == "")
                     {
-                        m_strBody = readAttribute(p_objCurrentDoc, "$Body");
+                        strBody = readAttribute(p_objCurrentDoc, "$Body");
                     }
-                    if (m_strBody == null)
+                    if (strBody == null)
                     {
-                        p_BodyItem = "";
+                        strBodyItem = "";
                     }
                     else
                     {
-                        p_BodyItem = m_strBody;
+                        strBodyItem = strBody;
                     }
-                    m_objMeetings1.Body = p_BodyItem;                  
+                    objNSFProperties.Body = strBodyItem;                  
                 }
 
                 /// Date
-                m_objMeetings1.DeliveredDate = readDates(p_objCurrentDoc, "DeliveredDate");
-                m_objMeetings1.PostedDate = readDates(p_objCurrentDoc, "PostedDate");
-                m_objMeetings1.ForwardedDate = readDates(p_objCurrentDoc, "ForwardedDate");
-                m_objMeetings1.OriginalModTime = readDates(p_objCurrentDoc, "OriginalModTime");
-                m_objMeetings1.SentToRepositoryDate = readDates(p_objCurrentDoc, "SentToRepository");
-                m_objMeetings1.RevisionsDate = readDates(p_objCurrentDoc, "$Revisions");
-                m_objMeetings1.DisplayDate = readDates(p_objCurrentDoc, "DisplayDate");
-                m_objMeetings1.FollowUpDate = readDates(p_objCurrentDoc, "FollowUpDate");
-                m_objMeetings1.FollowUpTime = readDates(p_objCurrentDoc, "FollowUpTime");
+                objNSFProperties.DeliveredDate = readDates(p_objCurrentDoc, "DeliveredDate");
+                objNSFProperties.PostedDate = readDates(p_objCurrentDoc, "PostedDate");
+                objNSFProperties.ForwardedDate = readDates(p_objCurrentDoc, "ForwardedDate");
+                objNSFProperties.OriginalModTime = readDates(p_objCurrentDoc, "OriginalModTime");
+                objNSFProperties.SentToRepositoryDate = readDates(p_objCurrentDoc, "SentToRepository");
+                objNSFProperties.RevisionsDate = readDates(p_objCurrentDoc, "$Revisions");
+                objNSFProperties.DisplayDate = readDates(p_objCurrentDoc, "DisplayDate");
+                objNSFProperties.FollowUpDate = readDates(p_objCurrentDoc, "FollowUpDate");
+                objNSFProperties.FollowUpTime = readDates(p_objCurrentDoc, "FollowUpTime");
                 try
                 {
-                    m_objMeetings1.DocCreatedDate = (DateTime)p_objCurrentDoc.Created;
+                    objNSFProperties.DocCreatedDate = (DateTime)p_objCurrentDoc.Created;
                 }
-                catch (Exception e12)
+                catch (Exception ex)
                 {
-                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [CreatedDates] :", e12);
+                    m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [CreatedDates] :", ex);
                 }
                 string inetReceived = readAttribute(p_objCurrentDoc, "Received");
                 string received = string.Empty;
@@ -622,7 +622,7 @@ namespace TORTEZA.NSFReader
                 {
                     received = inetReceived;
                 }
-                m_objMeetings1.Received = received;
+                objNSFProperties.Received = received;
                 /// Importance
                 string inetImportance = string.Empty;
                 string importance = "";
@@ -649,16 +649,16 @@ namespace TORTEZA.NSFReader
                     switch (importance)
                     {
                         case "1":
-                            m_objMeetings1.Importance = 2;
+                            objNSFProperties.Importance = 2;
                             break;
                         case "2":
-                            m_objMeetings1.Importance = 1;
+                            objNSFProperties.Importance = 1;
                             break;
                         case "3":
-                            m_objMeetings1.Importance = 0;
+                            objNSFProperties.Importance = 0;
                             break;
                         default:
-                            m_objMeetings1.Importance = 1;
+                            objNSFProperties.Importance = 1;
                             break;
                     }
                 }
@@ -675,14 +675,14 @@ namespace TORTEZA.NSFReader
                         rtnReceipt = true;
                         break;
                 }
-                m_objMeetings1.ReturnReceiptStatus = rtnReceipt;
+                objNSFProperties.ReturnReceiptStatus = rtnReceipt;
                 /// Message Id
                 string messageID = readAttribute(p_objCurrentDoc, "$MessageID");
-                m_objMeetings1.MessageId = messageID;
+                objNSFProperties.MessageId = messageID;
 
                 /// InternetHeader
-                string p_names, values;
-                ArrayList p_headerArray = new ArrayList();
+                string strHeaderName, values;
+                ArrayList arrHeaders = new ArrayList();
                 string inetAllvalues = "";
                 if (p_objFilter.bInternetHeader)
                 {
@@ -691,74 +691,74 @@ namespace TORTEZA.NSFReader
                         Object vHeader;
                         vHeader = p_objCurrentDoc.Items;
                         data_header = new Dictionary<string, ArrayList>();
-                        bool rcvd = false;
+                        bool bFirstItemWritten = false;
                         for (int itemCount = 0; itemCount < ((object[])vHeader).Length; itemCount++)
                         {
-                            NotesItem p_item2 = (NotesItem)(((object[])vHeader)[itemCount]);
-                            string p_name = p_item2.Name.ToString();
-                            ArrayList p_array = new ArrayList();
-                            if (rcvd == false)
+                            NotesItem objHeaderItem = (NotesItem)(((object[])vHeader)[itemCount]);
+                            string strItemName = objHeaderItem.Name.ToString();
+                            ArrayList arrValues = new ArrayList();
+                            if (bFirstItemWritten == false)
                             {
-                                if (p_item2.Name == "Received")
+                                if (objHeaderItem.Name == "Received")
                                 {
                                     NotesDocument parent_node = null;
-                                    parent_node = p_item2.Parent;
+                                    parent_node = objHeaderItem.Parent;
                                     if (parent_node != null)
                                     {
                                         object inetRcvd = (object[])parent_node.GetReceivedItemText();
-                                        foreach (var m_item in (object[])inetRcvd)
+                                        foreach (var objReceived in (object[])inetRcvd)
                                         {
-                                            if (!p_headerArray.Contains(m_item))
+                                            if (!arrHeaders.Contains(objReceived))
                                             {
-                                                p_headerArray.Add(m_item);
-                                                p_array.Add(m_item);
-                                                inetAllvalues += p_item2.Name + ":" + m_item + "\r\n";
+                                                arrHeaders.Add(objReceived);
+                                                arrValues.Add(objReceived);
+                                                inetAllvalues += objHeaderItem.Name + ":" + objReceived + "\r\n";
                                             }
                                         }
                                     }
                                 }
 
-                                if (!data_header.ContainsKey(p_item2.Name))
+                                if (!data_header.ContainsKey(objHeaderItem.Name))
                                 {
-                                    data_header.Add(p_item2.Name, p_array);
-                                    rcvd = true;
+                                    data_header.Add(objHeaderItem.Name, arrValues);
+                                    bFirstItemWritten = true;
                                 }
                             }
-                            if (!string.IsNullOrEmpty(p_item2.Name) && p_item2.Name.ToLower() != "body" && p_item2.Name.ToLower() != "$file" && p_item2.Name.ToLower() != "$storageto" && p_item2.Name.ToLower() != "$storagecc"
-                                && !p_headerArray.Contains(p_item2.Name))
+                            if (!string.IsNullOrEmpty(objHeaderItem.Name) && objHeaderItem.Name.ToLower() != "body" && objHeaderItem.Name.ToLower() != "$file" && objHeaderItem.Name.ToLower() != "$storageto" && objHeaderItem.Name.ToLower() != "$storagecc"
+                                && !arrHeaders.Contains(objHeaderItem.Name))
                             {
-                                p_names = string.Empty;
-                                p_names = p_item2.Name.Replace("_", "-");
-                                p_names = p_names.Replace("$", "");
-                                p_names = p_names.Replace("SendTo", "To");
-                                p_names = p_names.Replace("MessageID", "Message-ID");
-                                p_names = p_names.Replace("MIMETrack", "X-MIMETrack");
-                                p_names = p_names.Replace("PostedDate", "Date");
-                                values = GetValue(p_names, p_item2.Text);
-                                p_array.Add(values);
+                                strHeaderName = string.Empty;
+                                strHeaderName = objHeaderItem.Name.Replace("_", "-");
+                                strHeaderName = strHeaderName.Replace("$", "");
+                                strHeaderName = strHeaderName.Replace("SendTo", "To");
+                                strHeaderName = strHeaderName.Replace("MessageID", "Message-ID");
+                                strHeaderName = strHeaderName.Replace("MIMETrack", "X-MIMETrack");
+                                strHeaderName = strHeaderName.Replace("PostedDate", "Date");
+                                values = GetValue(strHeaderName, objHeaderItem.Text);
+                                arrValues.Add(values);
                                 if (values != null && values != "" && values != ".")
                                 {
-                                    inetAllvalues = inetAllvalues + p_names + ":" + values + "\r\n";
-                                    if (!data_header.ContainsKey(p_item2.Name))
+                                    inetAllvalues = inetAllvalues + strHeaderName + ":" + values + "\r\n";
+                                    if (!data_header.ContainsKey(objHeaderItem.Name))
                                     {
-                                        data_header.Add(p_names, p_array);
+                                        data_header.Add(strHeaderName, arrValues);
                                     }
-                                    p_headerArray.Add(p_item2.Name);
+                                    arrHeaders.Add(objHeaderItem.Name);
                                 }
                             }
                         }
-                        m_objMeetings1.InetHeader = inetAllvalues;
-                        m_objMail1.TransportMessageHeader = inetAllvalues;
+                        objNSFProperties.InetHeader = inetAllvalues;
+                        objMail.TransportMessageHeader = inetAllvalues;
                     }
-                    catch (Exception e17)
+                    catch (Exception ex)
                     {
-                        m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [Internet Field with MIME Content] :", e17);
+                        m_objLogFile.LogError(CLASS_NAME, METHOD_NAME + " [Internet Field with MIME Content] :", ex);
                     }
                     finally
                     {
-                        if (p_headerArray != null)
+                        if (arrHeaders != null)
                         {
-                            p_headerArray = null;
+                            arrHeaders = null;
                         }
                     }
                 }
@@ -769,52 +769,52 @@ namespace TORTEZA.NSFReader
                     if (p_objCurrentDoc.HasItem("$Links"))
                     {
                         readDocLinkMails(p_objCurrentDoc,
-                            p_strSubjectName, p_strAttachPath, out m_arrDocLinks);
+                            strSubjectName, p_strAttachPath, out arrDocLinks);
                     }
                 }
                 #region For EML
-                m_objMail1.m_objMailID = p_objMailID;
-                p_sizeKB = m_objMail1.Size;
-                string emlpath = createEml(p_objFilter.bIsHTML, m_objMeetings1, m_arrDocLinks,
-                    p_objFolderId, p_objMailID.m_strMailID, m_objAttachFilter);
+                objMail.m_objMailID = objMailID;
+                sizeKB = objMail.Size;
+                string emlpath = createEml(p_objFilter.bIsHTML, objNSFProperties, arrDocLinks,
+                    p_objFolderId, objMailID.m_strMailID, objAttachFilter);
                 ///Below Function Used For EML to Mail Object, Read Properties From EML File.
-                Conversion p_objRead = new Conversion(this.m_strNSFName, this.m_strEmlFolder);
+                Conversion objConversion = new Conversion(this.m_strNSFName, this.m_strEmlFolder);
 
-                m_objMail1 = p_objRead.EMlToMailObject(emlpath, p_objMailID.GetUniqueID(), p_AttachFilter);
-                m_objMeetings1.SendTo = m_objMeetings1.SendTo.Trim('.');
-                m_objMail1.To = m_objMeetings1.SendTo;
-                m_objMeetings1.From = m_objMeetings1.From.Trim('.');
-                m_objMail1.SenderName = m_objMeetings1.From;
-                m_objMeetings1.FromAddr = m_objMeetings1.FromAddr.Trim('.');
-                m_objMail1.SenderEmailAddress = m_objMeetings1.FromAddr;
-                m_objMeetings1.CopyTo = m_objMeetings1.CopyTo.Trim('.');
-                m_objMail1.CC = m_objMeetings1.CopyTo;
-                m_objMeetings1.BlindCopyTo = m_objMeetings1.BlindCopyTo.Trim('.');
-                m_objMail1.BCC = m_objMeetings1.BlindCopyTo;
+                objMail = objConversion.EMlToMailObject(emlpath, objMailID.GetUniqueID(), p_AttachFilter);
+                objNSFProperties.SendTo = objNSFProperties.SendTo.Trim('.');
+                objMail.To = objNSFProperties.SendTo;
+                objNSFProperties.From = objNSFProperties.From.Trim('.');
+                objMail.SenderName = objNSFProperties.From;
+                objNSFProperties.FromAddr = objNSFProperties.FromAddr.Trim('.');
+                objMail.SenderEmailAddress = objNSFProperties.FromAddr;
+                objNSFProperties.CopyTo = objNSFProperties.CopyTo.Trim('.');
+                objMail.CC = objNSFProperties.CopyTo;
+                objNSFProperties.BlindCopyTo = objNSFProperties.BlindCopyTo.Trim('.');
+                objMail.BCC = objNSFProperties.BlindCopyTo;
 
-                if (p_readStatus == 1)
+                if (readStatus == 1)
                 {
-                    m_objMail1.UnRead = false;
+                    objMail.UnRead = false;
                 }
                 else
                 {
-                    m_objMail1.UnRead = true;
+                    objMail.UnRead = true;
                 }
-                m_objMail1.Size = p_sizeKB;
+                objMail.Size = sizeKB;
 
                 #endregion
             }
-            catch (Exception e22)
+            catch (Exception ex)
             {
-                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Main Method] :", e22);
-                m_objLogFile.LogDebug("Subject Name :: " + p_strSubjectName.ToString());
+                m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Main Method] :", ex);
+                m_objLogFile.LogDebug("Subject Name :: " + strSubjectName.ToString());
             }
             finally
             {
-                p_objFilter.bIsHTML = p_objFilter_isHTML;
+                p_objFilter.bIsHTML = bFilterIsHTML;
                 System.GC.Collect();
             }
-            return m_objMail1;
+            return objMail;
         }
     }
 }
