@@ -22,31 +22,30 @@ namespace TORTEZA.NSFReader
         private Mail AddMailTableData(string p_strAttachPath, NotesDocument p_objCurrentDoc, NotesSession p_objLotusSession, Boolean p_bIsHtml, LotusNotesReader p_objNotesReader, FolderID p_objFolderId, AttachFilterOptions p_AttachFilter)
         {
             string l_strMethodName = "AddMailTableData()";
-            string subje = "";
+            string strSubject = "";
             ArrayList l_objAttachList = null;
             Boolean isDel = false;
-            string l_strinsta = string.Empty;
+            string l_strNoteID = string.Empty;
             NSFProperties l_objNSFProperties = new NSFProperties();
 
             Mail l_objMail = new Mail();
             l_objMail.m_objCustomPropertiesHash = new Hashtable();
             l_objMail.m_objIPMClassType = IPMClassType.IPM_RECORD_TYPE_MESSAGE;
-            string strMessageID = string.Empty;
-            string instaID = string.Empty;
-            Conversion cv = null;
-            AttachFilterOptions afo = null;
+            string strBody = string.Empty;
+            string strMailID = string.Empty;
+            Conversion objConversion = null;
+            AttachFilterOptions objAttachFilter = null;
             try
             {
                    #region Filter
-                    afo = p_AttachFilter;
+                    objAttachFilter = p_AttachFilter;
                 #endregion
                 #region mail object initialization
 
-                string Guid1 = System.Guid.NewGuid().ToString();
-                instaID = Guid1;
+                strMailID = System.Guid.NewGuid().ToString();
                 
-                MailID mailId = new MailID(p_objFolderId.m_objMailboxId.m_strReaderID,p_objFolderId.m_objMailboxId.m_strMailboxID, p_objFolderId.m_strFolderID, instaID);
-                l_strinsta = p_objCurrentDoc.NoteID;
+                MailID mailId = new MailID(p_objFolderId.m_objMailboxId.m_strReaderID,p_objFolderId.m_objMailboxId.m_strMailboxID, p_objFolderId.m_strFolderID, strMailID);
+                l_strNoteID = p_objCurrentDoc.NoteID;
                 l_objMail.m_objMailID = mailId;
 
                 try
@@ -357,7 +356,7 @@ namespace TORTEZA.NSFReader
                 }
 
                 string strBCC = null;
-                string strBROCC = null;
+                string strBlindCopy = null;
                 string strBRecipientList = null;
                 try
                 {
@@ -368,15 +367,15 @@ namespace TORTEZA.NSFReader
                         {
                             for (int i = 0; i < ((Array)(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).Length; i++)
                             {
-                                strBROCC = ((Array)(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).GetValue(i) as String;
-                                if (string.IsNullOrEmpty(strBROCC) == false && strBROCC != ".")
+                                strBlindCopy = ((Array)(p_objCurrentDoc.GetItemValue("BlindCopyTo"))).GetValue(i) as String;
+                                if (string.IsNullOrEmpty(strBlindCopy) == false && strBlindCopy != ".")
                                 {
-                                    strBROCC = strBROCC.Replace("CN=", "");
-                                    strBROCC = strBROCC.Replace("OU=", "");
-                                    strBROCC = strBROCC.Replace("O=", "");
-                                    strBRecipientList += strBROCC + ";";
+                                    strBlindCopy = strBlindCopy.Replace("CN=", "");
+                                    strBlindCopy = strBlindCopy.Replace("OU=", "");
+                                    strBlindCopy = strBlindCopy.Replace("O=", "");
+                                    strBRecipientList += strBlindCopy + ";";
                                 }
-                                strBROCC = null;
+                                strBlindCopy = null;
                             }
                             if (!string.IsNullOrEmpty(strBRecipientList))
                                 strBRecipientList = strBRecipientList.TrimEnd(';');
@@ -413,19 +412,19 @@ namespace TORTEZA.NSFReader
 
                 #region Switch
                 l_objNSFProperties.Subject = readAttribute(p_objCurrentDoc, "Subject");
-                subje = l_objNSFProperties.Subject;
+                strSubject = l_objNSFProperties.Subject;
                 l_objMail.Subject = l_objNSFProperties.Subject;
                 string l_strMessageBody = string.Empty;
                 object varIsDocTrunc=0;
                 object[] varArrayTruncRes = (object[])p_objLotusSession.Evaluate("@IsDocTruncated", p_objCurrentDoc);
-                string strisddXl="";
+                string strDXLAttachment="";
                 try
                 {
-                    strisddXl =ConfigurationManager.AppSettings["DXLAttachment"].ToString();
+                    strDXLAttachment =ConfigurationManager.AppSettings["DXLAttachment"].ToString();
                 }
                 catch
                    {
-                    strisddXl ="";
+                    strDXLAttachment ="";
                 }
 
                 ArrayList l_objAttachmentsHeaders = null;
@@ -438,10 +437,10 @@ namespace TORTEZA.NSFReader
                         l_objAttachmentsHeaders = getAttachments(p_objCurrentDoc, p_strAttachPath, p_objFolderId.m_strFolderID, p_objFolderId.m_objMailboxId.m_strMailboxID, mailId.m_strMailID, IPMClassType.IPM_RECORD_TYPE_MESSAGE);
                     }
                     else
-                    if (varArrayTruncRes[0].ToString()==varIsDocTrunc.ToString() && strisddXl.ToLower().Equals("true"))
+                    if (varArrayTruncRes[0].ToString()==varIsDocTrunc.ToString() && strDXLAttachment.ToLower().Equals("true"))
                     {
                         ReadDXLClass dxlread = new ReadDXLClass();
-                        l_objAttachmentsHeaders=dxlread.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, subje);
+                        l_objAttachmentsHeaders=dxlread.SaveAttachment(p_objLotusSession, p_objCurrentDoc, p_strAttachPath, strSubject);
                     }
 
                 }
@@ -449,16 +448,16 @@ namespace TORTEZA.NSFReader
 
                 if (p_bIsHtml == true)
                 {
-                    string documentlocalUNID = p_objCurrentDoc.NoteID;
-                    int documenLotusUNID = Int32.Parse(documentlocalUNID, System.Globalization.NumberStyles.HexNumber);
+                    string strNoteId = p_objCurrentDoc.NoteID;
+                    int intNoteId = Int32.Parse(strNoteId, System.Globalization.NumberStyles.HexNumber);
                     //ReadStatus
                     if (p_objNotesReader != null)
                     {
-                        p_objNotesReader.AddBodyNAttachments(documenLotusUNID);
+                        p_objNotesReader.AddBodyNAttachments(intNoteId);
                         Int16 iUnreadStatus = 0;
                         try
                         {
-                            p_objNotesReader.GetUnReadStatus(documenLotusUNID, ref iUnreadStatus);
+                            p_objNotesReader.GetUnReadStatus(intNoteId, ref iUnreadStatus);
                         }
                         catch (Exception exc){}
                         if (iUnreadStatus == 1)
@@ -479,8 +478,8 @@ namespace TORTEZA.NSFReader
                 }
                 else
                 {
-                    string documentlocalUNID = p_objCurrentDoc.NoteID;
-                    int documenLotusUNID = Int32.Parse(documentlocalUNID, System.Globalization.NumberStyles.HexNumber);
+                    string strNoteId = p_objCurrentDoc.NoteID;
+                    int intNoteId = Int32.Parse(strNoteId, System.Globalization.NumberStyles.HexNumber);
                     Int16 iStatus = 0;
 
                     //ReadStatus
@@ -488,7 +487,7 @@ namespace TORTEZA.NSFReader
                     {
                         try
                         {
-                            p_objNotesReader.GetUnReadStatus(documenLotusUNID, ref iStatus);
+                            p_objNotesReader.GetUnReadStatus(intNoteId, ref iStatus);
                         }
                         catch (Exception exc)
                         {
@@ -509,13 +508,13 @@ namespace TORTEZA.NSFReader
                     }
                     if (l_strMessageBody == null)
                     {
-                        strMessageID = "";
+                        strBody = "";
                     }
                     else
                     {
-                        strMessageID = l_strMessageBody;
+                        strBody = l_strMessageBody;
                     }
-                    l_objNSFProperties.Body = strMessageID;                    
+                    l_objNSFProperties.Body = strBody;                    
                 }
                 l_objNSFProperties.DeliveredDate = readDates(p_objCurrentDoc, "DeliveredDate");
                 l_objNSFProperties.PostedDate = readDates(p_objCurrentDoc, "PostedDate");
@@ -621,32 +620,32 @@ namespace TORTEZA.NSFReader
                 {
 
                     a_Items = (object[])p_objCurrentDoc.Items;
-                    Boolean bwriteremst = false;
+                    Boolean bFirstItemWritten = false;
                     for (int j = 0; j < a_Items.Length; j++)
                     {
-                        NotesItem ss_Item = (NotesItem)a_Items[j];
+                        NotesItem objItem = (NotesItem)a_Items[j];
 
-                        string stritemname = ss_Item.Name.ToString();
+                        string stritemname = objItem.Name.ToString();
                         ArrayList labelValue = new ArrayList();
 
 
-                        if (bwriteremst == false)
+                        if (bFirstItemWritten == false)
                         {
-                            if (ss_Item.Name == "Received")
+                            if (objItem.Name == "Received")
                             {
 
-                                NotesDocument pp_Doc = ss_Item.Parent;
-                                if (pp_Doc != null)
+                                NotesDocument objParentDoc = objItem.Parent;
+                                if (objParentDoc != null)
                                 {
-                                    object[] iName = (object[])pp_Doc.GetReceivedItemText();
+                                    object[] arrReceived = (object[])objParentDoc.GetReceivedItemText();
 
-                                    foreach (object iinam in iName)
+                                    foreach (object objReceived in arrReceived)
                                     {
-                                        if (!l_objITemList.Contains(iinam))
+                                        if (!l_objITemList.Contains(objReceived))
                                         {
-                                            l_objITemList.Add(iinam);
-                                            labelValue.Add(iinam);
-                                            l_stritemvalue = l_stritemvalue + ss_Item.Name + ":" + iinam + "\r\n";
+                                            l_objITemList.Add(objReceived);
+                                            labelValue.Add(objReceived);
+                                            l_stritemvalue = l_stritemvalue + objItem.Name + ":" + objReceived + "\r\n";
                                         }
 
                                     }
@@ -655,33 +654,33 @@ namespace TORTEZA.NSFReader
 
                             }
 
-                            if (!data_header.ContainsKey(ss_Item.Name))
+                            if (!data_header.ContainsKey(objItem.Name))
                             {
-                                data_header.Add(ss_Item.Name, labelValue);
-                                bwriteremst = true;
+                                data_header.Add(objItem.Name, labelValue);
+                                bFirstItemWritten = true;
                             }
 
                         }
 
-                        if (!String.IsNullOrEmpty(ss_Item.Name.ToString()) && ss_Item.Name.ToString().ToLower() != "body" && ss_Item.Name.ToString().ToLower() != "$file" && !l_objITemList.Contains(ss_Item.Name.ToString()))
+                        if (!String.IsNullOrEmpty(objItem.Name.ToString()) && objItem.Name.ToString().ToLower() != "body" && objItem.Name.ToString().ToLower() != "$file" && !l_objITemList.Contains(objItem.Name.ToString()))
                         {
                             string strlabel = string.Empty;
-                            strlabel = ss_Item.Name.ToString().Replace("_", "-");
+                            strlabel = objItem.Name.ToString().Replace("_", "-");
                             strlabel = strlabel.Replace("$", "");
                             strlabel = strlabel.Replace("SendTo", "To");
                             strlabel = strlabel.Replace("MessageID", "Message-ID");
                             strlabel = strlabel.Replace("MIMETrack", "X-MIMETrack");
                             strlabel = strlabel.Replace("PostedDate", "Date");
-                            labelValue.Add(ss_Item.Text);
-                            if (ss_Item.Text != null && ss_Item.Text != "" && ss_Item.Text != ".")
+                            labelValue.Add(objItem.Text);
+                            if (objItem.Text != null && objItem.Text != "" && objItem.Text != ".")
                             {
-                                l_stritemvalue = l_stritemvalue + strlabel + ":" + ss_Item.Text + "\r\n";
-                                if (!data_header.ContainsKey(ss_Item.Name.ToString()))
+                                l_stritemvalue = l_stritemvalue + strlabel + ":" + objItem.Text + "\r\n";
+                                if (!data_header.ContainsKey(objItem.Name.ToString()))
                                 {
                                     data_header.Add(strlabel, labelValue);
                                 }
 
-                                l_objITemList.Add(ss_Item.Name.ToString());
+                                l_objITemList.Add(objItem.Name.ToString());
 
                             }
 
@@ -713,10 +712,10 @@ namespace TORTEZA.NSFReader
                     readDocLinkMails(p_objCurrentDoc, l_objNSFProperties.Subject, p_strAttachPath, out l_objAttachList);
                 }
                 string strConvertEML = string.Empty;
-                strConvertEML = createEml(p_bIsHtml, l_objNSFProperties, l_objAttachList, p_objFolderId, mailId.m_strMailID, afo);
-                cv = new Conversion(m_strNSFName, m_strEmlFolder );
-                int icount = l_objMail.Size;
-                l_objMail = cv.EMlToMailObject(strConvertEML, mailId.GetUniqueID(), p_AttachFilter);
+                strConvertEML = createEml(p_bIsHtml, l_objNSFProperties, l_objAttachList, p_objFolderId, mailId.m_strMailID, objAttachFilter);
+                objConversion = new Conversion(m_strNSFName, m_strEmlFolder );
+                int iSize = l_objMail.Size;
+                l_objMail = objConversion.EMlToMailObject(strConvertEML, mailId.GetUniqueID(), p_AttachFilter);
                 
 
 
@@ -735,7 +734,7 @@ namespace TORTEZA.NSFReader
                 
                 l_objNSFProperties.BlindCopyTo = l_objNSFProperties.BlindCopyTo.Trim('.');
                 l_objMail.BCC = l_objNSFProperties.BlindCopyTo ;
-                l_objMail.Size = icount;
+                l_objMail.Size = iSize;
 
                 #endregion //DocLink 
 
@@ -747,7 +746,7 @@ namespace TORTEZA.NSFReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, l_strMethodName + " [Main Method] :", ex);
-                m_objLogFile.LogDebug("Subject Name :: " + subje.ToString());
+                m_objLogFile.LogDebug("Subject Name :: " + strSubject.ToString());
 
             }
 
