@@ -34,27 +34,24 @@ namespace TORTEZA.NSFReader
 
                             this.f_strofsetname = dispname[0].ToString();
 
-                            f_strofsetname.IndexOf(':');
-
-                            char[] split1 = { '+', '-' };
-                            int index = f_strdisplayname.IndexOfAny(split1);
+                            char[] signs = { '+', '-' };
+                            int index = f_strdisplayname.IndexOfAny(signs);
 
                             this.f_stroffsetsign = f_strdisplayname[index].ToString();
                             String[] splitter = { ")" };
-                            String[] tmp = f_strdisplayname.Split(splitter, StringSplitOptions.RemoveEmptyEntries);
-                            char[] split = { '+', '-' };
-                            String[] dispname1 = tmp[0].Split(split);
-                            String tmp1 = dispname1[dispname1.Length - 1];
-                            char[] tmp3 = { ':' };
-                            String[] dispname2 = tmp1.Split(tmp3);
+                            String[] arrOffsetPart = f_strdisplayname.Split(splitter, StringSplitOptions.RemoveEmptyEntries);
+                            String[] arrSignParts = arrOffsetPart[0].Split(signs);
+                            String strOffset = arrSignParts[arrSignParts.Length - 1];
+                            char[] colon = { ':' };
+                            String[] arrHourMinute = strOffset.Split(colon);
 
 
-                            this.f_strofsetname = this.f_stroffsetsign + dispname2[0] + dispname2[1];
+                            this.f_strofsetname = this.f_stroffsetsign + arrHourMinute[0] + arrHourMinute[1];
                             // Do offset caltulations
-                            if (!string.IsNullOrEmpty(dispname2[0]) && !string.IsNullOrEmpty(dispname2[1]))
+                            if (!string.IsNullOrEmpty(arrHourMinute[0]) && !string.IsNullOrEmpty(arrHourMinute[1]))
                             {
-                                this.f_inthroffset = Convert.ToInt32(dispname2[0]);
-                                this.f_intminoffset = Convert.ToInt32(dispname2[1]);
+                                this.f_inthroffset = Convert.ToInt32(arrHourMinute[0]);
+                                this.f_intminoffset = Convert.ToInt32(arrHourMinute[1]);
                             }
                         }
                         else
