@@ -33,7 +33,7 @@ namespace TORTEZA.NSFReader
 
             try
             {
-                TORTEZA.MessagingHelper.MailManipulator myVarMailManipulator = new TORTEZA.MessagingHelper.MailManipulator();
+                TORTEZA.MessagingHelper.MailManipulator objMailManipulator = new TORTEZA.MessagingHelper.MailManipulator();
                 CHILKATMAILLib2.ChilkatEmail2 objChilkatMail = new CHILKATMAILLib2.ChilkatEmail2Class();
                 myMail = new TORTEZA.SysMessagingItems.Mail();
                 TORTEZA.MailExaminerCommon.AttachFilterOptions objAttachFilterOptions = p_AttachFilterObj;
@@ -219,7 +219,7 @@ namespace TORTEZA.NSFReader
 
                         myMail.m_objMail_ID = TORTEZA.SysMessagingItems.MailID.GetMailIDObject(p_UniqMailID);
 
-                        myMail.MD5 = myVarMailManipulator.GetMD5Value(myMail);
+                        myMail.MD5 = objMailManipulator.GetMD5Value(myMail);
 
                         myMail.MessageClass = "IPM.Note";
                         myMail.IPMClass = myMail.MessageClass;

@@ -31,7 +31,7 @@ namespace TORTEZA.NSFReader
 
         public void removeEncryption(String nsfPath, String nsfPassword)
         {
-            NotesDocument eowTemp = null;
+            NotesDocument docTemp = null;
             try
             {
 
@@ -60,9 +60,9 @@ namespace TORTEZA.NSFReader
                             _EDocInbox.RemoveItem("Encrypt");
                             _EDocInbox.Save(true, false, false);
                         }
-                        eowTemp = _EDocInbox;
+                        docTemp = _EDocInbox;
                         _EDocInbox = _EInboxView.GetNextDocument(_EDocInbox);
-                        try { Marshal.ReleaseComObject(eowTemp); }
+                        try { Marshal.ReleaseComObject(docTemp); }
                         catch (Exception) { }
                     }
                 }
@@ -80,22 +80,22 @@ namespace TORTEZA.NSFReader
                             _EDocSent.RemoveItem("Encrypt");
                             _EDocSent.Save(true, false, false);
                         }
-                        eowTemp = _EDocSent;
+                        docTemp = _EDocSent;
                         _EDocSent = _ESentView.GetNextDocument(_EDocSent);
-                        try { Marshal.ReleaseComObject(eowTemp); }
+                        try { Marshal.ReleaseComObject(docTemp); }
                         catch (Exception) { }
                     }
                 }
-                object[] eowViewAr = _EncryptionDatabase.Views as object[];
+                object[] arrViews = _EncryptionDatabase.Views as object[];
 
-                if (eowViewAr != null && eowViewAr.Length > 0)
+                if (arrViews != null && arrViews.Length > 0)
                 {//Get all Views
-                    foreach (object varView in eowViewAr)
+                    foreach (object varView in arrViews)
                     {
-                        NotesView eowView = varView as NotesView;
-                        if (eowView != null && eowView.IsFolder && !eowView.Name.Contains("$") && !eowView.Name.StartsWith("("))
+                        NotesView objView = varView as NotesView;
+                        if (objView != null && objView.IsFolder && !objView.Name.Contains("$") && !objView.Name.StartsWith("("))
                         {
-                            _EFolderDoc = eowView.GetFirstDocument();
+                            _EFolderDoc = objView.GetFirstDocument();
                             while (_EFolderDoc != null)
                             {
                                 if (_EFolderDoc.IsEncrypted)
@@ -106,9 +106,9 @@ namespace TORTEZA.NSFReader
                                     _EFolderDoc.RemoveItem("Encrypt");
                                     _EFolderDoc.Save(true, false, false);
                                 }
-                                eowTemp = _EFolderDoc;
-                                _EFolderDoc = eowView.GetNextDocument(_EFolderDoc);
-                                try { Marshal.ReleaseComObject(eowTemp); }
+                                docTemp = _EFolderDoc;
+                                _EFolderDoc = objView.GetNextDocument(_EFolderDoc);
+                                try { Marshal.ReleaseComObject(docTemp); }
                                 catch (Exception) { }
                                 if (_EFolderDoc == null)
                                     break;
