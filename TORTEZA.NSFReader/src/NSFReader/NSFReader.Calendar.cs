@@ -28,7 +28,7 @@ namespace TORTEZA.NSFReader
             AppointmentID objApptId = null;
             Recurrence objApptRec = null;
             ConvertToICS objConv2ics = null;
-            bool m_RecurrenceRange = false;
+            bool bRecurrenceRange = false;
             int numSchedEvent = 0;
 
             try
@@ -228,13 +228,13 @@ namespace TORTEZA.NSFReader
                     #region AltFYINames
                     // fyi contacts added to bcc
                     string strAltFYINames = string.Empty;
-                    string strValue2 = string.Empty;
+                    string strFirstFYI = string.Empty;
                     string strAlt = string.Empty;
 
                     if (((object[])p_objCalendarDoc.GetItemValue("AltFYINames")).Length > 0)
                     {
-                        strValue2 = ((object[])p_objCalendarDoc.GetItemValue("AltFYINames"))[0] as string;
-                        if (!string.IsNullOrEmpty(strValue2))
+                        strFirstFYI = ((object[])p_objCalendarDoc.GetItemValue("AltFYINames"))[0] as string;
+                        if (!string.IsNullOrEmpty(strFirstFYI))
                         {
                             for (int cnt = 0; cnt < ((object[])p_objCalendarDoc.GetItemValue("AltFYINames")).Length; cnt++)
                             {
@@ -267,8 +267,8 @@ namespace TORTEZA.NSFReader
                     {
                         if (((object[])p_objCalendarDoc.GetItemValue("FYIAttendees")).Length > 0)
                         {
-                            strValue2 = ((object[])p_objCalendarDoc.GetItemValue("FYIAttendees"))[0] as string;
-                            if (!string.IsNullOrEmpty(strValue2))
+                            strFirstFYI = ((object[])p_objCalendarDoc.GetItemValue("FYIAttendees"))[0] as string;
+                            if (!string.IsNullOrEmpty(strFirstFYI))
                             {
                                 for (int cnt = 0; cnt < ((object[])p_objCalendarDoc.GetItemValue("FYIAttendees")).Length; cnt++)
                                 {
@@ -483,8 +483,8 @@ namespace TORTEZA.NSFReader
                         }
                     }
 
-                    DateTime StartDate1 = DateTime.MinValue;
-                    StartDate1 = readDates(p_objCalendarDoc, "CalendarDateTime");
+                    DateTime dtCalendarDateTime = DateTime.MinValue;
+                    dtCalendarDateTime = readDates(p_objCalendarDoc, "CalendarDateTime");
 
                     int intCalendarLength = 0;
                     DateTime dtStartTime = DateTime.MinValue;
@@ -518,8 +518,8 @@ namespace TORTEZA.NSFReader
                             dtInstanceTime = DateTime.MinValue;
                         }
                     }
-                    DateTime LastDate2 = DateTime.MinValue;
-                    LastDate2 = readDates(p_objCalendarDoc, "lastDate");
+                    DateTime LastDate = DateTime.MinValue;
+                    LastDate = readDates(p_objCalendarDoc, "lastDate");
                     DateTime RepeatUntil = DateTime.MinValue;
                     RepeatUntil = readDates(p_objCalendarDoc, "RepeatUntil");
 
@@ -538,9 +538,9 @@ namespace TORTEZA.NSFReader
                             }
                             catch
                             {
-                                string strTmpAbc = ((object[])p_objCalendarDoc.GetItemValue("StartDate"))[0].ToString();
-                                string[] strTmpArrayAbc = strTmpAbc.Split('-');
-                                RecurStartDate = new DateTime(Convert.ToInt32(strTmpArrayAbc[0]), Convert.ToInt32(strTmpArrayAbc[1]), Convert.ToInt32(strTmpArrayAbc[2]));
+                                string strDate = ((object[])p_objCalendarDoc.GetItemValue("StartDate"))[0].ToString();
+                                string[] arrDateParts = strDate.Split('-');
+                                RecurStartDate = new DateTime(Convert.ToInt32(arrDateParts[0]), Convert.ToInt32(arrDateParts[1]), Convert.ToInt32(arrDateParts[2]));
                             }
                         }
                         else
@@ -560,9 +560,9 @@ namespace TORTEZA.NSFReader
                             }
                             catch
                             {
-                                string strTmpAbc = ((object[])p_objCalendarDoc.GetItemValue("EndDate"))[0].ToString();
-                                string[] strTmpArrayAbc = strTmpAbc.Split('-');
-                                RecurEndDate = new DateTime(Convert.ToInt32(strTmpArrayAbc[0]), Convert.ToInt32(strTmpArrayAbc[1]), Convert.ToInt32(strTmpArrayAbc[2]));
+                                string strDate = ((object[])p_objCalendarDoc.GetItemValue("EndDate"))[0].ToString();
+                                string[] arrDateParts = strDate.Split('-');
+                                RecurEndDate = new DateTime(Convert.ToInt32(arrDateParts[0]), Convert.ToInt32(arrDateParts[1]), Convert.ToInt32(arrDateParts[2]));
                             }
                         }
                         else
@@ -840,15 +840,15 @@ namespace TORTEZA.NSFReader
 
                     #region Repeater
                     string strRepeat = string.Empty;
-                    string strValue3 = string.Empty;
+                    string strRepeatAdjust = string.Empty;
                     if (strRepeats.Equals("1"))
                     {
                         for (int cnt = 0; cnt < ((object[])p_objCalendarDoc.GetItemValue("RepeatAdjust")).Length; cnt++)
                         {
-                            strValue3 = ((object[])p_objCalendarDoc.GetItemValue("RepeatAdjust"))[cnt] as string;
-                            if (!string.IsNullOrEmpty(strValue3))
+                            strRepeatAdjust = ((object[])p_objCalendarDoc.GetItemValue("RepeatAdjust"))[cnt] as string;
+                            if (!string.IsNullOrEmpty(strRepeatAdjust))
                             {
-                                strRepeat = strRepeat + strValue3 + ";";
+                                strRepeat = strRepeat + strRepeatAdjust + ";";
                             }
                         }
 
@@ -925,15 +925,15 @@ namespace TORTEZA.NSFReader
 
                         if (strRepeatUnit == "D" || strRepeatUnit == "YD" || strRepeatUnit == "W" || strRepeatUnit == "MD" || strRepeatUnit == "MP" || strRepeatUnit == "Y" || strRepeatUnit == "M")
                         {
-                            m_RecurrenceRange = true;
+                            bRecurrenceRange = true;
                         }
                         if (strRepeats == "1" && strRepeatUnit == "")
                         {
-                            m_RecurrenceRange = true;
+                            bRecurrenceRange = true;
                             strRepeatUnit = "C";
                         }
 
-                        if (m_RecurrenceRange)
+                        if (bRecurrenceRange)
                         {
                             DateTime objRecurStartDateTime = DateTime.MinValue;
                             DateTime dtRecurEnd = DateTime.MinValue;
@@ -944,7 +944,7 @@ namespace TORTEZA.NSFReader
                                 {
                                     if (DateTime.MinValue == dtEndTime)
                                     {
-                                        objApptRec.RecurrenceStartDate = StartDate1;
+                                        objApptRec.RecurrenceStartDate = dtCalendarDateTime;
                                     }
                                     else
                                     {
@@ -1077,7 +1077,7 @@ namespace TORTEZA.NSFReader
                                         objApptRec.Duration = intDuration;
                                         objApptRec.RecurrenceEndDate = dtInstanceTime;
                                     }
-                                    else if (DateTime.MinValue == LastDate2)
+                                    else if (DateTime.MinValue == LastDate)
                                     {
                                         if (DateTime.MinValue == dtInstanceTime)
                                         {
@@ -1110,12 +1110,12 @@ namespace TORTEZA.NSFReader
                                             dtEndDateTime.Minute == 0 && dtEndDateTime.Second == 0)
                                         {
 
-                                            DateTime OccurrenceDate = new DateTime(LastDate2.Year, LastDate2.Month, LastDate2.Day, dtEndTimeItem.Hour, dtEndTimeItem.Minute, dtEndTimeItem.Second);
+                                            DateTime OccurrenceDate = new DateTime(LastDate.Year, LastDate.Month, LastDate.Day, dtEndTimeItem.Hour, dtEndTimeItem.Minute, dtEndTimeItem.Second);
                                             dtRecurEnd = new DateTime(objRecurStartDateTime.Year, objRecurStartDateTime.Month, objRecurStartDateTime.Day, dtEndTimeItem.Hour, dtEndTimeItem.Minute, dtEndTimeItem.Second);
                                         }
                                         else
                                         {
-                                            DateTime OccurrenceDate = new DateTime(LastDate2.Year, LastDate2.Month, LastDate2.Day, dtEndDateTime.Hour, dtEndDateTime.Minute, dtEndDateTime.Second);
+                                            DateTime OccurrenceDate = new DateTime(LastDate.Year, LastDate.Month, LastDate.Day, dtEndDateTime.Hour, dtEndDateTime.Minute, dtEndDateTime.Second);
                                             dtRecurEnd = new DateTime(objRecurStartDateTime.Year, objRecurStartDateTime.Month, objRecurStartDateTime.Day, dtEndDateTime.Hour, dtEndDateTime.Minute, dtEndDateTime.Second);
                                         }
 
@@ -1131,9 +1131,9 @@ namespace TORTEZA.NSFReader
                             }
                             else
                             {
-                                if (LastDate2 != DateTime.MinValue)
+                                if (LastDate != DateTime.MinValue)
                                 {
-                                    objApptRec.RecurrenceEndDate = LastDate2;
+                                    objApptRec.RecurrenceEndDate = LastDate;
                                 }
                             }
                         }

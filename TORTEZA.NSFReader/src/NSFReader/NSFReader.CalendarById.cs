@@ -33,7 +33,7 @@ namespace TORTEZA.NSFReader
             Recurrence objRecurrence = null;
             ConvertToICS objConvertToICS = null;
 
-            bool flag = false;
+            bool bHasRepeatUnit = false;
             int appLength = 0;
 
             #endregion
@@ -806,16 +806,16 @@ namespace TORTEZA.NSFReader
                     }
 
                     string strRepeatAdjustmentList = string.Empty;
-                    string strTemRepeatAdjust = string.Empty;
+                    string strRepeatAdjust = string.Empty;
 
                     if (strRepeats.Equals("1"))
                     {
                         for (int k = 0; k < p_objCalendarDoc.GetItemValue("RepeatAdjust").Length; k++)
                         {
-                            strTemRepeatAdjust = p_objCalendarDoc.GetItemValue("RepeatAdjust")[k] as string;
-                            if (!string.IsNullOrEmpty(strTemRepeatAdjust))
+                            strRepeatAdjust = p_objCalendarDoc.GetItemValue("RepeatAdjust")[k] as string;
+                            if (!string.IsNullOrEmpty(strRepeatAdjust))
                             {
-                                strRepeatAdjustmentList = strRepeatAdjustmentList + strTemRepeatAdjust + ";";
+                                strRepeatAdjustmentList = strRepeatAdjustmentList + strRepeatAdjust + ";";
                             }
                         }
 
@@ -835,7 +835,7 @@ namespace TORTEZA.NSFReader
                     string strRepeatWeekEnds = string.Empty;
 
                     //YearlyDayNumber
-                    bool isYearlyNumberGEn = false;
+                    bool bNoEndDate = false;
 
                     if (strRepeats == "1")
                     {
@@ -902,12 +902,12 @@ namespace TORTEZA.NSFReader
 
                         if (strRepeatUnit == "D" || strRepeatUnit == "YD" || strRepeatUnit == "W" || strRepeatUnit == "MD" || strRepeatUnit == "MP" || strRepeatUnit == "Y" || strRepeatUnit == "M")
                         {
-                            flag = true;
+                            bHasRepeatUnit = true;
                         }
 
                         if (strRepeats == "1" && strRepeatUnit == "")
                         {
-                            flag = true;
+                            bHasRepeatUnit = true;
                             strRepeatUnit = "C";
                         }
 
@@ -938,7 +938,7 @@ namespace TORTEZA.NSFReader
                                 break;
                         }
 
-                        if (flag)
+                        if (bHasRepeatUnit)
                         {
                             //Start date combining timings
                             DateTime dtRecTimeOnly = DateTime.MinValue;
@@ -996,7 +996,7 @@ namespace TORTEZA.NSFReader
                             {
                                 int intTimeDiff = 0;
 
-                                isYearlyNumberGEn = false;
+                                bNoEndDate = false;
 
                                 try
                                 {
@@ -1094,14 +1094,14 @@ namespace TORTEZA.NSFReader
                             }
                             else
                             {
-                                isYearlyNumberGEn = true;
+                                bNoEndDate = true;
                             }
                         }
                     }
 
                     if (objRecurrence != null)
                     {
-                        SetRecurrence(ref objRecurrence, strRepeatAdjustmentList, strRepeatForUnit, iRepeatInterval, strRepeatUnit, appLength, isYearlyNumberGEn, strRepeatDateList, strRepeateSkipDates, intDuration);
+                        SetRecurrence(ref objRecurrence, strRepeatAdjustmentList, strRepeatForUnit, iRepeatInterval, strRepeatUnit, appLength, bNoEndDate, strRepeatDateList, strRepeateSkipDates, intDuration);
                     }
 
                     objApptItem.RecurrenceObject = objRecurrence;

@@ -985,9 +985,9 @@ namespace TORTEZA.NSFReader
                     if (p_objTodoDoc.HasItem("$File"))
                     {
                         object[] items = p_objTodoDoc.Items as object[];
-                        var businessHandle = items[0] as NotesItem;
+                        var objFirstItem = items[0] as NotesItem;
 
-                        if (businessHandle != null)
+                        if (objFirstItem != null)
                         {
                             lstAttachments = getAttachments(p_objTodoDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objTaskID.strTaskID, IPMClassType.TASK);
                         }
