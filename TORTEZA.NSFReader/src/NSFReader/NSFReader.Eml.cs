@@ -67,15 +67,13 @@ namespace TORTEZA.NSFReader
         private string createEml(bool p_bIsHtml, NSFProperties p_objNsfProp, ArrayList NDLPathList , FolderID p_FolderID, string p_MailId,AttachFilterOptions p_AttachFilterObj)
         {
             const string METHOD = "createEml";
-            string cached_eml = string.Empty;
+            string strBody = string.Empty;
             string FileName_path = string.Empty;
             ChilkatEmail2 obj_mail = null;
             int count = 0;
             try
             {
                 obj_mail = new ChilkatEmail2Class();
-
-                Mail tMail = new Mail();
 
                 if (p_bIsHtml)
                 {
@@ -86,7 +84,7 @@ namespace TORTEZA.NSFReader
                 else
                 {
                     //When Convert to Eml Option is unchecked, we should export email in Eml format with attachments.
-                    cached_eml = p_objNsfProp.Body;
+                    strBody = p_objNsfProp.Body;
 
                     if (p_objNsfProp.Attachmentlist != null)
                     {
@@ -117,7 +115,7 @@ namespace TORTEZA.NSFReader
                 }
 
                 if (!p_bIsHtml)
-                    obj_mail.Body = cached_eml;
+                    obj_mail.Body = strBody;
 
 
                 //to conform subject                            
@@ -156,18 +154,18 @@ namespace TORTEZA.NSFReader
 
                 p_objNsfProp.SendTo = p_objNsfProp.SendTo.Trim('.');
 
-                foreach (string p in p_objNsfProp.SendTo.Split(';'))
+                foreach (string strRecipient in p_objNsfProp.SendTo.Split(';'))
                 {
                     try
                     {                                             
-                        string s = p.Trim(',');
-                        new System.Net.Mail.MailAddress(s);
-                        obj_mail.AddTo(null, p.Trim(','));                     
+                        string strAddress = strRecipient.Trim(',');
+                        new System.Net.Mail.MailAddress(strAddress);
+                        obj_mail.AddTo(null, strRecipient.Trim(','));                     
                     }
                     //throws an ArgumentNullException, an ArgumentException, or a FormatException
                     catch(Exception)
                     {
-                        obj_mail.AddTo("\"" + p.Trim(',') + "\"", p.Trim(','));
+                        obj_mail.AddTo("\"" + strRecipient.Trim(',') + "\"", strRecipient.Trim(','));
                     }
                 }
 
