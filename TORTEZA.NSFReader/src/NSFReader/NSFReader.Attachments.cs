@@ -135,10 +135,10 @@ namespace TORTEZA.NSFReader
                                         {
                                             objAttachItem.AttachmentContactPhoto = true;
                                         }
-                                        NotesEmbeddedObject l_objEmbeddObj2 = p_objDocAttachment.GetAttachment(objValue.ToString());
-                                        if (l_objEmbeddObj2 != null)
+                                        NotesEmbeddedObject l_objEmbeddObj = p_objDocAttachment.GetAttachment(objValue.ToString());
+                                        if (l_objEmbeddObj != null)
                                         {
-                                            string l_strAttachmentName = l_objEmbeddObj2.Name;
+                                            string l_strAttachmentName = l_objEmbeddObj.Name;
                                             string l_strAttachmentGenName = l_strAttachmentNewName;                                           
                                             if (!objtempNameList.Contains(l_strAttachmentName))
                                             {
@@ -182,7 +182,7 @@ namespace TORTEZA.NSFReader
 
                                                         try
                                                         {
-                                                            l_objEmbeddObj2.ExtractFile(l_strAttachFullPath);
+                                                            l_objEmbeddObj.ExtractFile(l_strAttachFullPath);
                                                             m_objLogFile.LogDebug("File : " + l_strAttachFullPath);
                                                         }
                                                         catch (Exception objException)
@@ -196,7 +196,7 @@ namespace TORTEZA.NSFReader
                                                     {
                                                         try
                                                         {
-                                                            l_objEmbeddObj2.ExtractFile(l_strAttachFullPath);                                                           
+                                                            l_objEmbeddObj.ExtractFile(l_strAttachFullPath);                                                           
                                                         }
                                                         catch (Exception objException)
                                                         {
@@ -224,11 +224,11 @@ namespace TORTEZA.NSFReader
                                             }
                                         }
 
-                                        if (l_objEmbeddObj2 != null)
+                                        if (l_objEmbeddObj != null)
                                         {
-                                            Marshal.ReleaseComObject(l_objEmbeddObj2);
+                                            Marshal.ReleaseComObject(l_objEmbeddObj);
                                         }
-                                        l_objEmbeddObj2 = null;
+                                        l_objEmbeddObj = null;
 
 
                                     }

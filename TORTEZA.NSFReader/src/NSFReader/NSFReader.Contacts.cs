@@ -130,8 +130,8 @@ namespace TORTEZA.NSFReader
                         strMem = m_objSetSMTPFormat.checkLDAPAddress(strMem);
                         if (!string.IsNullOrEmpty(strMem))
                         {
-                            bool objMemEmail = Regex.IsMatch(strMem, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
-                            if (objMemEmail)
+                            bool bIsMemberEmail = Regex.IsMatch(strMem, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
+                            if (bIsMemberEmail)
                             {
                                 objDLELst = new DistListEntry();
                                 objDLELst.Name = strMem;

@@ -38,7 +38,7 @@ namespace TORTEZA.NSFReader
 
                 objJournal.FolderPath = p_objJournalDoc.ParentView.Name;
 
-                string journalFrom = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
+                string journalForm = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
                
                 //Domino returns an array of values from GetItemValue.
                 string str = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
@@ -89,13 +89,13 @@ namespace TORTEZA.NSFReader
                 DateTime dtDiaryStartDT = DateTime.MinValue;
                 dtDiaryStartDT = readDates(p_objJournalDoc, "DiaryDate");
                
-                //a) Creation Date
+                // Creation Date
                 if (dtCreateTime != DateTime.MinValue)
                 {
                     objJournal.CreationTime = dtCreateTime;
                 }
 
-                //b)  StartDate (creation date, else DiaryDate)
+                // StartDate (creation date, else DiaryDate)
                 if (dtCreateTime != DateTime.MinValue)
                 {
                     objJournal.Start = dtCreateTime;
@@ -105,7 +105,7 @@ namespace TORTEZA.NSFReader
                     objJournal.Start = dtDiaryStartDT;
                 }
 
-                //c) Modified Date
+                // Modified Date
                 DateTime dtModifiedDateTime = DateTime.MinValue;
                 dtModifiedDateTime = readDates(p_objJournalDoc, "TimeModified");
                 if (dtModifiedDateTime != DateTime.MinValue)
@@ -113,7 +113,7 @@ namespace TORTEZA.NSFReader
                     objJournal.LastModificationTime = dtModifiedDateTime;
                 }
 
-                //h) Category
+                // Category
                 string strCategories = string.Empty;
                 string strSingleCategory = string.Empty;
                 string strCategoryConcat = string.Empty;
@@ -152,7 +152,7 @@ namespace TORTEZA.NSFReader
 
                 objJournal.Attachments = arrAttachments;
 
-                //l) Size
+                // Size
                 objJournal.Size = p_objJournalDoc.Size;
             }
             catch (Exception ex)
@@ -186,7 +186,7 @@ namespace TORTEZA.NSFReader
                 if (p_objJournalDoc.ParentView != null)
                     objJournal.FolderPath = p_objJournalDoc.ParentDatabase.FileName + @"\" + p_objJournalDoc.ParentView.Name;
 
-                string journalFrom = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
+                string journalForm = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
             
                 //Domino returns an array of values from GetItemValue.
                 string str = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
@@ -202,13 +202,13 @@ namespace TORTEZA.NSFReader
                 DateTime dtDiaryStartDT = DateTime.MinValue;
                 dtDiaryStartDT = readDates(p_objJournalDoc, "DiaryDate");
 
-                //a) Creation Date
+                // Creation Date
                 if (dtCreateTime != DateTime.MinValue)
                 {
                     objJournal.CreationTime = dtCreateTime;
                 }
 
-                //b)  StartDate (creation date, else DiaryDate)
+                // StartDate (creation date, else DiaryDate)
                 if (dtCreateTime != DateTime.MinValue)
                 {
                     objJournal.Start = dtCreateTime;
@@ -218,7 +218,7 @@ namespace TORTEZA.NSFReader
                     objJournal.Start = dtDiaryStartDT;
                 }
 
-                //c) Modified Date
+                // Modified Date
                 DateTime dtModifiedDateTime = DateTime.MinValue;
                 dtModifiedDateTime = readDates(p_objJournalDoc, "TimeModified");
                 if (dtModifiedDateTime != DateTime.MinValue)
@@ -226,7 +226,7 @@ namespace TORTEZA.NSFReader
                     objJournal.LastModificationTime = dtModifiedDateTime;
                 }
 
-                //h) Category
+                // Category
                 string strCategories = string.Empty;
                 string strSingleCategory = string.Empty;
                 string strCategoryConcat = string.Empty;
@@ -279,7 +279,7 @@ namespace TORTEZA.NSFReader
 
                 objJournal.Attachments = arrAttachments;
 
-                //l) Size
+                // Size
                 objJournal.Size = p_objJournalDoc.Size;
             }
             catch (Exception ex)
