@@ -1,4 +1,4 @@
-// The rules the jobs rest on: filters, exclusions, duplicates, folder mapping, SMTP addresses, recurrence kinds,
+// The rules the reader's calls rest on: filters, exclusions, duplicates, folder mapping, SMTP addresses, recurrence kinds,
 // time-zone offsets, delivery priority, the demo version's cap and the factory's refusals.
 using System;
 using System.Collections;

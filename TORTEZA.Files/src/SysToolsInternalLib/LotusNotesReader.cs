@@ -17,7 +17,7 @@ namespace SysToolsInternalLib
         void CloseDBConnection();
     }
 
-    /// <summary>The Lotus Notes helper of the mail job's HTML path: opens a database in a Notes session, writes a note's
+    /// <summary>The Lotus Notes helper of the HTML mail path: opens a database in a Notes session, writes a note's
     /// body and $FILE attachments as an EML file and reports whether a note is read.</summary>
     public class LotusNotesReaderClass : LotusNotesReader
     {

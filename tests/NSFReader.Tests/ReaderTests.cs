@@ -1,4 +1,4 @@
-// One test a job, each started as the host starts it: through NSFFactory, on the sample database.
+// The reader's calls and events, each started as the host starts it: through NSFFactory, on the sample database.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NSFReader.Tests
 {
-    public class JobTests
+    public class ReaderTests
     {
         [Fact]
         public void CreateReader_LocalWithPasswordAndOnDominoServer_EachReadsTheInbox()
