@@ -701,8 +701,7 @@ namespace TORTEZA.NSFReader
                             {
                                 if (objHeaderItem.Name == "Received")
                                 {
-                                    NotesDocument parent_node = null;
-                                    parent_node = objHeaderItem.Parent;
+                                    NotesDocument parent_node = objHeaderItem.Parent;
                                     if (parent_node != null)
                                     {
                                         object inetRcvd = (object[])parent_node.GetReceivedItemText();

@@ -872,9 +872,7 @@ namespace TORTEZA.NSFReader
 
                         }
                         Folder objFolder = new Folder();
-                        string strFolderName = null;
-                        strFolderName = str;
-                        objFolder.m_folderPath = strFolderName;
+                        objFolder.m_folderPath = str;
 
                         try
                         {
@@ -1431,8 +1429,7 @@ namespace TORTEZA.NSFReader
                     if (m_FolderObjDict.ContainsKey(strFolderID))
                     {
                         MailItem objMailItem = m_FolderObjDict[strFolderID];//Emlproper Path,uniqueEmlId
-                        Dictionary<string, string> objEmlDictList = new Dictionary<string, string>();
-                        objEmlDictList = objMailItem.MailList;
+                        Dictionary<string, string> objEmlDictList = objMailItem.MailList;
                         folderItemCount = objEmlDictList.Count;
 
                         if (folderItemCount != 0)
@@ -1600,8 +1597,7 @@ namespace TORTEZA.NSFReader
                     {
                         foreach (MailItem mailitemobj in m_FolderObjDict.Values)
                         {
-                            Dictionary<string, string> objMailDict = new Dictionary<string, string>();
-                            objMailDict = mailitemobj.MailList;
+                            Dictionary<string, string> objMailDict = mailitemobj.MailList;
                             if (objMailDict.ContainsKey(p_MailID))
                             {
                                 strPath = objMailDict[p_MailID];
