@@ -753,16 +753,5 @@ namespace TORTEZA.NSFReader
             return l_objMail;
         }
         #endregion
-
-        public partial struct StructTimeZone
-        {
-            public int f_inthroffset;
-            public int f_intminoffset;
-
-            public string f_strdisplayname;
-            public string f_strstandardname;
-            public string f_stroffsetsign;
-            public string f_strofsetname;
-        }
     }
 }

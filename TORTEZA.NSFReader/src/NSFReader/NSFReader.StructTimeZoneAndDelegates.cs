@@ -18,8 +18,16 @@ namespace TORTEZA.NSFReader
         #region GET STRUCTURE
 
 
-        public partial struct StructTimeZone
+        public struct StructTimeZone
         {
+            public int f_inthroffset;
+            public int f_intminoffset;
+
+            public string f_strdisplayname;
+            public string f_strstandardname;
+            public string f_stroffsetsign;
+            public string f_strofsetname;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void getoffset()
             {
