@@ -26,9 +26,9 @@ namespace TORTEZA.NSFReader
             m_EMLFolder = p_EMLFolder;
         }
 
-        internal TORTEZA.SysMessagingItems.Mail EMlToMailObject(string p_EMLPath, string p_UniqMailID, TORTEZA.MailExaminerCommon.AttachFilterOptions p_AttachFilterObj)
+        internal TORTEZA.SysMessagingItems.Mail EmlToMailObject(string p_EMLPath, string p_UniqMailID, TORTEZA.MailExaminerCommon.AttachFilterOptions p_AttachFilterObj)
         {
-            string METHOD = "EMlToMailObject";
+            string METHOD = "EmlToMailObject";
             TORTEZA.SysMessagingItems.Mail myMail = null;
 
             try

@@ -779,7 +779,7 @@ namespace TORTEZA.NSFReader
                 ///Below Function Used For EML to Mail Object, Read Properties From EML File.
                 Conversion objConversion = new Conversion(this.m_strNSFName, this.m_strEmlFolder);
 
-                objMail = objConversion.EMlToMailObject(emlpath, objMailID.GetUniqueID(), p_AttachFilter);
+                objMail = objConversion.EmlToMailObject(emlpath, objMailID.GetUniqueID(), p_AttachFilter);
                 objNSFProperties.SendTo = objNSFProperties.SendTo.Trim('.');
                 objMail.To = objNSFProperties.SendTo;
                 objNSFProperties.From = objNSFProperties.From.Trim('.');

@@ -715,7 +715,7 @@ namespace TORTEZA.NSFReader
                 strConvertEML = createEml(p_bIsHtml, l_objNSFProperties, l_objAttachList, p_objFolderId, mailId.m_strMailID, objAttachFilter);
                 objConversion = new Conversion(m_strNSFName, m_strEmlFolder );
                 int iSize = l_objMail.Size;
-                l_objMail = objConversion.EMlToMailObject(strConvertEML, mailId.GetUniqueID(), p_AttachFilter);
+                l_objMail = objConversion.EmlToMailObject(strConvertEML, mailId.GetUniqueID(), p_AttachFilter);
                 
 
 

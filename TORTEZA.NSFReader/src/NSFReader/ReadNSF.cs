@@ -1357,7 +1357,7 @@ namespace TORTEZA.NSFReader
                             MailItem mailitemobj = m_FolderObjDict[fldID];
                             Folder fldObj = mailitemobj.FolderObj;
                             string FolderTagPath = string.Empty;
-                            FolderTagPath = GetKeyFromDictonary(p_objFolderID);
+                            FolderTagPath = GetKeyFromDictionary(p_objFolderID);
                             if (string.IsNullOrEmpty(FolderTagPath))
                             {
                                 FolderTagPath = fldObj.m_folderPath;
@@ -1386,7 +1386,7 @@ namespace TORTEZA.NSFReader
             return count;
         }
 
-        private string GetKeyFromDictonary(FolderID p_objFolderID)
+        private string GetKeyFromDictionary(FolderID p_objFolderID)
         {
             if (m_FolderDict == null) return null;
            try
@@ -1438,7 +1438,7 @@ namespace TORTEZA.NSFReader
                             {
                                 string strEmlpath = objEmlDictList[uniqueMailId];
 
-                                Mail curMail = cObj.EMlToMailObject(strEmlpath, uniqueMailId, objAttach);
+                                Mail curMail = cObj.EmlToMailObject(strEmlpath, uniqueMailId, objAttach);
 
                                 if (eGetMail != null)
                                 {
@@ -1489,7 +1489,7 @@ namespace TORTEZA.NSFReader
                     if (objMailDict.ContainsKey(p_UniqMailId))
                     {
                         mailPath = objMailDict[p_UniqMailId];
-                        m = cObj.EMlToMailObject(mailPath, p_UniqMailId, p_ObjAttach);
+                        m = cObj.EmlToMailObject(mailPath, p_UniqMailId, p_ObjAttach);
                         m.m_objMail_ID = MailID.GetMailIDObject(p_UniqMailId);
                     }
                     m.m_strFolderPath = objMailItem.FolderObj.m_folderPath;
@@ -1668,7 +1668,7 @@ namespace TORTEZA.NSFReader
                     {
                         MailItem objMailItem = m_FolderObjDict[strFolderId];
                         Folder fldObj = objMailItem.FolderObj;
-                        string strFolderTagPath = GetKeyFromDictonary(p_objFolderID) ?? fldObj.m_folderPath;
+                        string strFolderTagPath = GetKeyFromDictionary(p_objFolderID) ?? fldObj.m_folderPath;
                         Dictionary<string, MailItem> mailitemdic = new Dictionary<string, MailItem>();
                         if (!m_IsAdvancedScan)
                         {
@@ -1972,11 +1972,11 @@ namespace TORTEZA.NSFReader
             try
             {
                 
-                if (p_objFilter.bExcludeDelItem && GetKeyFromDictonary(p_objFolderId) == "($Trash)")
+                if (p_objFilter.bExcludeDelItem && GetKeyFromDictionary(p_objFolderId) == "($Trash)")
                 {
                     isExclude = true;
                 }
-                if (p_objFilter.bExcludeSentItem && GetKeyFromDictonary(p_objFolderId) == "($Sent)")
+                if (p_objFilter.bExcludeSentItem && GetKeyFromDictionary(p_objFolderId) == "($Sent)")
                 {
                     isExclude = true;
                 }
