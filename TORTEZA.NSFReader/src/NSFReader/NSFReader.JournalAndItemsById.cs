@@ -41,8 +41,7 @@ namespace TORTEZA.NSFReader
                 string journalForm = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
                
                 //Domino returns an array of values from GetItemValue.
-                string str = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
-                objJournal.Subject = str;
+                objJournal.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
 
                 if (p_objFilter.bIsHTML == true)
                 {
@@ -189,8 +188,7 @@ namespace TORTEZA.NSFReader
                 string journalForm = ((object[])p_objJournalDoc.GetItemValue("Form"))[0] as string;
             
                 //Domino returns an array of values from GetItemValue.
-                string str = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
-                objJournal.Subject = str;
+                objJournal.Subject = ((object[])p_objJournalDoc.GetItemValue("Subject"))[0] as string;
                
                     string body = ((object[])p_objJournalDoc.GetItemValue("Body"))[0] as string;
                         
