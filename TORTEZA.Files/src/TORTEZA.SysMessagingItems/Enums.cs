@@ -60,14 +60,14 @@ namespace TORTEZA.SysMessagingItems
     /// <summary>Notes RepeatWeekends option, one value per letter (D, F, M, N)</summary>
     public enum MoveRecurrence
     {
-        Preceding = 0,
-        Don_t_Move = Preceding,
-        Following = 1,
-        Move_to_Preceding_Weekday = Following,
-        NextWorkingDay = 2,
-        Move_to_Following_Weekday = NextWorkingDay,
-        NoChange = 3,
-        Move_to_Nearest_Weekday = NoChange
+        Don_t_Move = 0,
+        NoChange = Don_t_Move,
+        Move_to_Preceding_Weekday = 1,
+        Preceding = Move_to_Preceding_Weekday,
+        Move_to_Following_Weekday = 2,
+        Following = Move_to_Following_Weekday,
+        NextWorkingDay = Move_to_Following_Weekday,
+        Move_to_Nearest_Weekday = 3
     }
 
     /// <summary>Kind of an appointment</summary>

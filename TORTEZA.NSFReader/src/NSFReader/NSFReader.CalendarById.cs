@@ -864,19 +864,19 @@ namespace TORTEZA.NSFReader
                         switch (strRepeatWeekEnds)
                         {
                             case "D":
-                                objRecurrence.MoveRecurrence = MoveRecurrence.Preceding;
+                                objRecurrence.MoveRecurrence = MoveRecurrence.NoChange;
                                 break;
 
                             case "F":
-                                objRecurrence.MoveRecurrence = MoveRecurrence.Following;
+                                objRecurrence.MoveRecurrence = MoveRecurrence.Preceding;
                                 break;
 
                             case "M":
-                                objRecurrence.MoveRecurrence = MoveRecurrence.NextWorkingDay;
+                                objRecurrence.MoveRecurrence = MoveRecurrence.Following;
                                 break;
 
                             case "N":
-                                objRecurrence.MoveRecurrence = MoveRecurrence.NoChange;
+                                objRecurrence.MoveRecurrence = MoveRecurrence.Move_to_Nearest_Weekday;
                                 break;
                         }
 
