@@ -199,6 +199,7 @@ namespace TORTEZA.NSFReader
                         break;
                     }
                 }
+                objSoftWareKey.Close();
 
             }
             catch (System.Exception excep)
@@ -325,6 +326,10 @@ namespace TORTEZA.NSFReader
                             ln_strAddress = ln_strAddress + f_strEmailAddress;
                         }
                     }
+                    else
+                    {
+                        ln_strAddress = ln_strAddress + f_strEmailAddress;
+                    }
                 }
                 else
                 {
@@ -354,6 +359,10 @@ namespace TORTEZA.NSFReader
                 }
                 catch (Exception)
                 {
+                }
+                if (m_lotusNotesSession != null)
+                {
+                    Marshal.ReleaseComObject(m_lotusNotesSession);
                 }
                 m_lotusNotesSession = null;
 
