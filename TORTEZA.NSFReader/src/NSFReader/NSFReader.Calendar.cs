@@ -818,7 +818,7 @@ namespace TORTEZA.NSFReader
                                         dispRepeateEndDates = dispRepeateEndDates + dtNext.ToString() + ",";
                                     }
                                 }
-                                if (!string.IsNullOrEmpty(dispRepeateDates))
+                                if (!string.IsNullOrEmpty(dispRepeateEndDates))
                                 {
                                     dispRepeateEndDates = dispRepeateEndDates.Remove(dispRepeateEndDates.Length - 1);
                                 }
@@ -1161,7 +1161,7 @@ namespace TORTEZA.NSFReader
                         {
                             attachment = getAttachments(p_objCalendarDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objApptId.strCalendarID, IPMClassType.Appointment);
                         }
-                        else if (attachment == null || attachment.Count == 0)
+                        if (attachment == null || attachment.Count == 0)
                         {
                             ReadDXLClass objReadDXLClass;
                             objReadDXLClass = new ReadDXLClass();

@@ -335,6 +335,7 @@ namespace TORTEZA.NSFReader
                             for (int k = 0; k < p_objCalendarDoc.GetItemValue("AltRequiredNames").Length; k++)
                             {
                                 strTemp = p_objCalendarDoc.GetItemValue("AltRequiredNames")[k] as string;
+                                strTemp = m_objSetSMTPFormat.checkLDAPAddress(strTemp);
                                 if (!string.IsNullOrEmpty(strTemp))
                                 {
                                     strReqAttendees += strTemp + ";";
@@ -575,7 +576,7 @@ namespace TORTEZA.NSFReader
 
                         DateTime dtEnd = new DateTime(dtEndDateTime.Year, dtEndDateTime.Month, dtEndDateTime.Day, dtEndTime.Hour, dtEndTime.Minute, dtEndTime.Second);
 
-                        if (dtStartDateTime.Day != dtStartTime.Day && dtStartDateTime.Month != dtStartTime.Month && dtStartDateTime.Year != dtStartTime.Year)
+                        if (dtStartDateTime.Day != dtStartTime.Day || dtStartDateTime.Month != dtStartTime.Month || dtStartDateTime.Year != dtStartTime.Year)
                         {
                             objApptItem.Start = dtStartDateTime;
                         }
@@ -584,7 +585,7 @@ namespace TORTEZA.NSFReader
                             objApptItem.Start = dtStart;
                         }
 
-                        if (dtEndDateTime.Day != dtEndTime.Day && dtEndDateTime.Month != dtEndTime.Month && dtEndDateTime.Year != dtEndTime.Year)
+                        if (dtEndDateTime.Day != dtEndTime.Day || dtEndDateTime.Month != dtEndTime.Month || dtEndDateTime.Year != dtEndTime.Year)
                         {
                             objApptItem.End = dtEndDateTime;
                         }

@@ -58,11 +58,11 @@ namespace TORTEZA.NSFReader
                 for (int i = 0; i < ((object[])p_objCalendarDoc.GetItemValue("RepeatDates")).Length; i++)
                 {
                     ReadDateTime = (System.DateTime)((object[])p_objCalendarDoc.GetItemValue("RepeatDates"))[i];
-                    if (RecurrenceStartDate != DateTime.MinValue)
+                    if (ReadDateTime != DateTime.MinValue)
                         strRepeatDates = strRepeatDates + ReadDateTime.ToString() + ",";
                 }
                 strRepeatDates = strRepeatDates.TrimEnd(new char[] { ',' });
-                arrRepeatDates = strRepeatDates.Split(new char[] { ',' });
+                arrRepeatDates = strRepeatDates.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (strRepeatHow == "F")
                 {
                     RepeatFor = Convert.ToInt32(((object[])p_objCalendarDoc.GetItemValue("RepeatFor"))[0]);
@@ -281,7 +281,7 @@ namespace TORTEZA.NSFReader
                         strRepeatDates = strRepeatDates + RecurrenceStartDate.ToString() + ",";
                 }
                 strRepeatDates = strRepeatDates.TrimEnd(new char[] { ',' });
-                arrRepeatDates = strRepeatDates.Split(new char[] { ',' });
+                arrRepeatDates = strRepeatDates.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 p_objReccurence.m_RecurrencePattern = RecType.Yearly;
                 p_objReccurence.RecurrencePattern = RecType.Yearly;
             
@@ -611,6 +611,7 @@ namespace TORTEZA.NSFReader
                             {
                                 if (arrWeekDays != null && arrWeekDays.Length > 0)
                                     RepeatFor = RepeatFor * arrWeekDays.Length;
+                                p_objReccurence.WeeklyRecurrence.Occurrence = RepeatFor;
                                 if (arrStrRepeatDates != null)
                                 {
                                     dt = Convert.ToDateTime(arrStrRepeatDates[arrStrRepeatDates.Length - 1]);
