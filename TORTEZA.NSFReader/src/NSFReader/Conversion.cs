@@ -63,7 +63,9 @@ namespace TORTEZA.NSFReader
                             myMail.InternetMessageID = objChilkatMail.GetHeaderField("Message-ID");
 
                         int Importance = 0;
-                        int.TryParse(objChilkatMail.GetHeaderField("Importance"), out Importance);
+                        string strImportance = objChilkatMail.GetHeaderField("Importance");
+                        if (!int.TryParse(strImportance, out Importance))
+                            Importance = "high".Equals(strImportance, StringComparison.OrdinalIgnoreCase) ? 2 : "normal".Equals(strImportance, StringComparison.OrdinalIgnoreCase) ? 1 : 0;
                         myMail.Importance = Importance;
 
                         string strTo = string.Empty;
@@ -207,7 +209,8 @@ namespace TORTEZA.NSFReader
 
                         myMail.ReceivedDateTime = objChilkatMail.LocalDate;
 
-                        myMail.SenderName = objChilkatMail.fromName;
+                        if (string.IsNullOrEmpty(myMail.SenderName))
+                            myMail.SenderName = objChilkatMail.fromName;
 
                         ArrayList attachmentlst = GetAttachmentListFromEml(p_EMLPath, p_UniqMailID, p_AttachFilterObj);
 
@@ -300,11 +303,11 @@ namespace TORTEZA.NSFReader
                         if (p_AttachList == null)
                             p_AttachList = new ArrayList();
                         int attachmentcount = 0;
-                        f_objChilkatMail.GetAttachedMessage(i);
+                        CHILKATMAILLib2.ChilkatEmail2 objAttachedMail = f_objChilkatMail.GetAttachedMessage(i);
 
                         if (objAttachFilterOptions == null || objAttachFilterOptions.ExcludeAll == false)
                         {
-                            byte[] attachmentdata = (byte[])f_objChilkatMail.GetRelatedData(i);
+                            byte[] attachmentdata = null;
                             string strsaveDir = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
 
                             if (Directory.Exists(strsaveDir) == false)
@@ -320,7 +323,7 @@ namespace TORTEZA.NSFReader
                             }
 
                             string strDocName = String.Empty;
-                            while (File.Exists(strDocName) == true)
+                            while (strDocName == String.Empty || File.Exists(strDocName) == true)
                             {
                                 string filenameprefix = string.Empty;
                                 string filenamesuffix = "(" + attachmentcount + ")";
@@ -328,7 +331,8 @@ namespace TORTEZA.NSFReader
                                 strDocName = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar + strSaveDocNameTemp;
                                 attachmentcount = attachmentcount + 1;
                             }
-                            File.WriteAllBytes(strDocName, attachmentdata);
+                            objAttachedMail.SaveEml(strDocName);
+                            attachmentdata = File.ReadAllBytes(strDocName);
 
                             // CREATE ATTCHMENT OBJECT HERE
                             objAttachment.PathName = strDocName;
@@ -399,7 +403,7 @@ namespace TORTEZA.NSFReader
                         objAttachment.DisplayName = fname;
                         objAttachment.FileName = fname;
                         objAttachment.Extension = Path.GetExtension(fname);
-                        objAttachment.FileSize = f_objChilkatMail.GetAttachmentSize(i);
+                        objAttachment.FileSize = ((byte[])f_objChilkatMail.GetRelatedData(i)).Length;
                         if (objAttachment.FileSize == 0)
                         {
                             objAttachment.FileSize = ((byte[])f_objChilkatMail.GetRelatedData(i)).Length;
@@ -606,6 +610,8 @@ namespace TORTEZA.NSFReader
                         }
 
                         string strSaveName = GetAttachmentSaveName(objAttach.FileName);
+                        if (string.IsNullOrEmpty(strSaveName))
+                            strSaveName = "Attachment" + attachmentIndexInEml;
                         string strDocName = savedir + strSaveName;
 
                         while (File.Exists(strDocName) == true)
