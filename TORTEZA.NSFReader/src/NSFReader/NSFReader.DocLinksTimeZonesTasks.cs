@@ -76,7 +76,8 @@ namespace TORTEZA.NSFReader
 
                         //This method using to create 
                         createNDLFile(ServerHint, DBReplicaID, ViewUNID, DocUNID, DisplayComment, p_AttachmentPath, out NDLPath);
-                        NDLPathList.Add(NDLPath);
+                        if (NDLPath != null)
+                            NDLPathList.Add(NDLPath);
 
                         try
                         {
@@ -155,6 +156,7 @@ namespace TORTEZA.NSFReader
             {
 
                 m_objLogFile.LogError(CLASS_NAME, "createNDLFile() :", e.Message);
+                NDLPath = null;
 
 
             }
@@ -991,7 +993,7 @@ namespace TORTEZA.NSFReader
                         {
                             lstAttachments = getAttachments(p_objTodoDoc, p_strAttachPath, p_objFolderID.m_strFolderID, p_objFolderID.m_objMailboxId.m_strMailboxID, objTaskID.strTaskID, IPMClassType.TASK);
                         }
-                        else if (lstAttachments == null || lstAttachments.Count == 0)
+                        if (lstAttachments == null || lstAttachments.Count == 0)
                         {
                             ReadDXLClass objReadDXLClass = new ReadDXLClass();
                             lstAttachments = objReadDXLClass.SaveAttachment(m_lotusNotesSession, p_objTodoDoc, p_strAttachPath, "");

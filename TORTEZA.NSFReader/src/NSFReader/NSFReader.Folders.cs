@@ -238,7 +238,7 @@ namespace TORTEZA.NSFReader
                         if (notesDoc != null)
                         {
 
-                            String notesDocForm = (notesDoc.GetItemValue("Form") as object[])[0] as String;
+                            String notesDocForm = Convert.ToString((notesDoc.GetItemValue("Form") as object[])[0]);
                             if ((notesDocForm == "") || (notesDocForm.ToUpper() == "MEMO") || (notesDocForm.ToUpper() == "REPLY")
                                 || (notesDocForm.ToUpper() == "RETURN RECEIPT") || (notesDocForm.ToUpper() == "PERSONAL STATIONERY") 
                                                                                 || (notesDocForm.ToUpper() == "BOOKMARK")
@@ -820,6 +820,14 @@ namespace TORTEZA.NSFReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, methodName, ex);
+            }
+            finally
+            {
+                if (objNotesView != null)
+                {
+                    Marshal.ReleaseComObject(objNotesView);
+                }
+                objNotesView = null;
             }
         }
 

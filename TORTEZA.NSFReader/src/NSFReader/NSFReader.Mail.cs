@@ -437,7 +437,7 @@ namespace TORTEZA.NSFReader
                 int sizeKB;
                 try
                 {
-                    objNSFProperties.Size = p_objCurrentDoc.Size + " KB";///Mails to show in Kb
+                    objNSFProperties.Size = p_objCurrentDoc.Size / 1024 + " KB";///Mails to show in Kb
                     objMail.Size = p_objCurrentDoc.Size;
                 }
                 catch (System.Exception ex)
@@ -478,7 +478,7 @@ namespace TORTEZA.NSFReader
                                                                 objMailID.m_strMailID,
                                                                 TORTEZA.SysMessagingItems.IPMClassType.IPM_Note);
                         }
-                        else if (ar_attachment == null || ar_attachment.Count == 0)
+                        if (ar_attachment == null || ar_attachment.Count == 0)
                         {
                             objDXLAttachment = new ReadDXLClass();
                             ar_attachment = objDXLAttachment.SaveAttachment(p_objLotusSession,
@@ -524,8 +524,9 @@ namespace TORTEZA.NSFReader
                         {
                             p_objNotesReader.GetUnReadStatus(intNoteId, ref readStatus);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            m_objLogFile.LogError(this.CLASS_NAME, METHOD_NAME + " [Read Status] :", ex);
                         }
                         if (!string.IsNullOrEmpty(p_objNotesReader.ErrorMsg))
                         {
@@ -697,7 +698,7 @@ namespace TORTEZA.NSFReader
                             NotesItem objHeaderItem = (NotesItem)(((object[])vHeader)[itemCount]);
                             string strItemName = objHeaderItem.Name.ToString();
                             ArrayList arrValues = new ArrayList();
-                            if (bFirstItemWritten == false)
+                            if (bFirstItemWritten == false && objHeaderItem.Name == "Received")
                             {
                                 if (objHeaderItem.Name == "Received")
                                 {
@@ -738,7 +739,7 @@ namespace TORTEZA.NSFReader
                                 if (values != null && values != "" && values != ".")
                                 {
                                     inetAllvalues = inetAllvalues + strHeaderName + ":" + values + "\r\n";
-                                    if (!data_header.ContainsKey(objHeaderItem.Name))
+                                    if (!data_header.ContainsKey(strHeaderName))
                                     {
                                         data_header.Add(strHeaderName, arrValues);
                                     }

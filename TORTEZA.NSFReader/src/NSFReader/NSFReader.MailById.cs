@@ -402,7 +402,7 @@ namespace TORTEZA.NSFReader
                 //get the Size 
                 try
                 {
-                    l_objNSFProperties.Size = (p_objCurrentDoc.Size).ToString() + " KB";
+                    l_objNSFProperties.Size = (p_objCurrentDoc.Size / 1024).ToString() + " KB";
                     l_objMail.Size = p_objCurrentDoc.Size;
                 }
                 catch (Exception exc)
@@ -459,7 +459,10 @@ namespace TORTEZA.NSFReader
                         {
                             p_objNotesReader.GetUnReadStatus(intNoteId, ref iUnreadStatus);
                         }
-                        catch (Exception exc){}
+                        catch (Exception exc)
+                        {
+                            m_objLogFile.LogError(CLASS_NAME, l_strMethodName + " [Read Status] :", exc);
+                        }
                         if (iUnreadStatus == 1)
                         {
                             l_objMail.UnRead = false;
@@ -491,6 +494,7 @@ namespace TORTEZA.NSFReader
                         }
                         catch (Exception exc)
                         {
+                            m_objLogFile.LogError(CLASS_NAME, l_strMethodName + " [Read Status] :", exc);
                         }
                         if (iStatus == 1)
                         {
@@ -629,7 +633,7 @@ namespace TORTEZA.NSFReader
                         ArrayList labelValue = new ArrayList();
 
 
-                        if (bFirstItemWritten == false)
+                        if (bFirstItemWritten == false && objItem.Name == "Received")
                         {
                             if (objItem.Name == "Received")
                             {
@@ -675,7 +679,7 @@ namespace TORTEZA.NSFReader
                             if (objItem.Text != null && objItem.Text != "" && objItem.Text != ".")
                             {
                                 l_stritemvalue = l_stritemvalue + strlabel + ":" + objItem.Text + "\r\n";
-                                if (!data_header.ContainsKey(objItem.Name.ToString()))
+                                if (!data_header.ContainsKey(strlabel))
                                 {
                                     data_header.Add(strlabel, labelValue);
                                 }
