@@ -281,6 +281,7 @@ namespace TORTEZA.NSFReader
 
                     catch (Exception ex)
                     {
+                        m_objLogFile.LogError(CLASS_NAME, methodName, ex);
                     }
 
                     m_strNSFFile = Params.m_strSourcePath;
@@ -346,6 +347,7 @@ namespace TORTEZA.NSFReader
                     m_IsDemoVersion = Params.m_IsDemoVersion;
                     m_strEmlFolder = Params.m_strDestinationPath;
                     lnr.TempFolderPath = m_strEmlFolder;
+                    lnr.CloseDBConnection();
                     string strTemp = m_strEmlFolder + "\\Attachments";
                     try
                     {
@@ -357,6 +359,7 @@ namespace TORTEZA.NSFReader
 
                     catch (Exception ex)
                     {
+                        m_objLogFile.LogError(CLASS_NAME, methodName, ex);
                     }
 
                     m_strNSFFile = Params.m_strSourcePath;
@@ -418,6 +421,7 @@ namespace TORTEZA.NSFReader
                     }
                     m_strEmlFolder = Params.m_strDestinationPath;
                     lnr.TempFolderPath = m_strEmlFolder;
+                    lnr.CloseDBConnection();
                     string strTemp = m_strEmlFolder + "\\Attachments";
                     try
                     {
@@ -429,6 +433,7 @@ namespace TORTEZA.NSFReader
 
                     catch (Exception ex)
                     {
+                        m_objLogFile.LogError(CLASS_NAME, methodName, ex);
                     }
 
                     m_strNSFFile = Params.m_strSourcePath;
@@ -490,7 +495,10 @@ namespace TORTEZA.NSFReader
                     {
                         return;
                     }
-                    DeSerialize(Params.m_strDeserialiseFilePath);
+                    if (!DeSerialize(Params.m_strDeserialiseFilePath))
+                    {
+                        return;
+                    }
                     m_objLogFile.LogError(CLASS_NAME, methodName, "Path::" + Params.m_strSourcePath);
 
                     string strTemp = m_strEmlFolder + "\\Attachments";
@@ -500,7 +508,7 @@ namespace TORTEZA.NSFReader
                         Directory.CreateDirectory(strTemp);
                     }
 
-                    m_objNsfReader = new NSFReader(m_strNSFFile, strTemp, m_objGuid, m_IsDemoVersion);
+                    m_objNsfReader = new NSFReader(m_strNSFFile, m_strEmlFolder, m_objGuid, m_IsDemoVersion);
 
                     LoadDLLOnce();
 
@@ -678,6 +686,8 @@ namespace TORTEZA.NSFReader
             try
             {
                 NsfEncryptedFileName = CopyNsfFiles(p_objFileNames);
+                if (!File.Exists(NsfEncryptedFileName))
+                    return;
                 m_strNSFFile = NsfEncryptedFileName;
                 RemoveEncryptionNsfFiles(NsfEncryptedFileName, Password);
 
@@ -973,15 +983,17 @@ namespace TORTEZA.NSFReader
                         {
                             m_objLogFile.LogError(CLASS_NAME, methodName, "eGetFolder event is null :", null);
                         }
-
-                        if (pView != null)
-                            Marshal.ReleaseComObject(pView);
-                        pView = null;
                     }
                     catch (Exception ex)
                     {
                         bRetVal = false;
                         m_objLogFile.LogError(CLASS_NAME, methodName + "[For Loop] :", ex);
+                    }
+                    finally
+                    {
+                        if (pView != null)
+                            Marshal.ReleaseComObject(pView);
+                        pView = null;
                     }
                 }
             }
@@ -1491,8 +1503,8 @@ namespace TORTEZA.NSFReader
                         mailPath = objMailDict[p_UniqMailId];
                         m = cObj.EmlToMailObject(mailPath, p_UniqMailId, p_ObjAttach);
                         m.m_objMail_ID = MailID.GetMailIDObject(p_UniqMailId);
+                        m.m_strFolderPath = objMailItem.FolderObj.m_folderPath;
                     }
-                    m.m_strFolderPath = objMailItem.FolderObj.m_folderPath;
                 }
             }
             catch (Exception ex)
@@ -1638,7 +1650,7 @@ namespace TORTEZA.NSFReader
                     emlpath = getEmlPathFromMailId(strMailId);
                     if (!string.IsNullOrEmpty(emlpath))
                         att = cObj.getAttachmentFromID(attachmntID, emlpath);
-                    if(eGetAttachment!=null)
+                    if (eGetAttachment != null && !string.IsNullOrEmpty(emlpath))
                     {
                         eGetAttachment(att);
                         attachcount++;
@@ -1785,6 +1797,11 @@ namespace TORTEZA.NSFReader
                     folderId = mailid.m_objFolderID.m_strFolderID;
                     mailId = mailid.GetUniqueID();
                     m = convertToMail(mailId, folderId, null);
+                    if (m == null)
+                    {
+                        mailCount--;
+                        continue;
+                    }
                     m.m_objMail_ID = MailID.GetMailIDObject(mailId);
                     if (eGetMail != null)
                     {
@@ -1847,6 +1864,10 @@ namespace TORTEZA.NSFReader
                             }
                             objFilter = SetFilter(p_objScanParams.m_objGetParams.ObjectFilter);
 
+                        }
+                        else
+                        {
+                            objFilter = SetFilter(null);
                         }
                     }
                     else
