@@ -113,6 +113,14 @@ namespace TORTEZA.NSFReader
             {
                 m_objLogFile.LogError(CLASS_NAME, STR_FUNCTION_NAME + " [Main Method] :", ex);
             }
+            finally
+            {
+                if (objNotesDXLExporter != null)
+                {
+                    Marshal.ReleaseComObject(objNotesDXLExporter);
+                    objNotesDXLExporter = null;
+                }
+            }
             return arrAttachments;
         }
 
@@ -621,7 +629,7 @@ namespace TORTEZA.NSFReader
                                 strFileName = "InlineImage" + m_InlineImgCnt.ToString() + "." + elementName;
                                 val = childNode.Value;
 
-                                Image img = Base64ToImage(val);
+                                using (Image img = Base64ToImage(val))
                                 try
                                 {
                                     img.Save(Path.Combine(p_AttachmentPath, strFileName));
@@ -672,7 +680,7 @@ namespace TORTEZA.NSFReader
                         strFileName = "InlineImage" + m_InlineImgCnt.ToString() + ".gif";
                         val = objNode.InnerText;
 
-                        Image img = Base64ToImage(val);
+                        using (Image img = Base64ToImage(val))
                         try
                         {
                             img.Save(Path.Combine(p_AttachmentPath, strFileName));
@@ -694,7 +702,7 @@ namespace TORTEZA.NSFReader
                     strFileName = "InlineImage" + m_InlineImgCnt.ToString() + ".jpeg";
                     val = objNode.InnerText;
 
-                    Image img = Base64ToImage(val);
+                    using (Image img = Base64ToImage(val))
                     try
                     {
                         img.Save(Path.Combine(p_AttachmentPath, strFileName));

@@ -114,6 +114,8 @@ namespace TORTEZA.NSFReader
                                     break;
                             }
                         }
+                        if (objView != null)
+                            Marshal.ReleaseComObject(objView);
                     }
                 }
 
@@ -121,6 +123,15 @@ namespace TORTEZA.NSFReader
 
 
 
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.Error(" NSF Name :: " + nsfPath);
+                m_objLogFile.Error("RemoveEncryption class -> removeEncryption()  :" + ex.Message);
+                m_objLogFile.Error(" Stack Strace : " + ex.StackTrace);
+            }
+            finally
+            {
                 if (_EDocInbox != null)
                     Marshal.ReleaseComObject(_EDocInbox);
                 if (_EDocSent != null)
@@ -141,15 +152,6 @@ namespace TORTEZA.NSFReader
                 catch (Exception) { }
                 _EncryptionDatabase = null;
                 _EncryptionNotesSession = null;
-            }
-            catch (Exception ex)
-            {
-                m_objLogFile.Error(" NSF Name :: " + nsfPath);
-                m_objLogFile.Error("RemoveEncryption class -> removeEncryption()  :" + ex.Message);
-                m_objLogFile.Error(" Stack Strace : " + ex.StackTrace);
-            }
-            finally
-            {
                 GC.Collect();
             }
         }
