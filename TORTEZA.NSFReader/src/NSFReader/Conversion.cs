@@ -307,7 +307,6 @@ namespace TORTEZA.NSFReader
 
                         if (objAttachFilterOptions == null || objAttachFilterOptions.ExcludeAll == false)
                         {
-                            byte[] attachmentdata = null;
                             string strsaveDir = m_EMLFolder + Path.DirectorySeparatorChar + "AttachFolder" + Path.DirectorySeparatorChar;
 
                             if (Directory.Exists(strsaveDir) == false)
@@ -332,7 +331,7 @@ namespace TORTEZA.NSFReader
                                 attachmentcount = attachmentcount + 1;
                             }
                             objAttachedMail.SaveEml(strDocName);
-                            attachmentdata = File.ReadAllBytes(strDocName);
+                            byte[] attachmentdata = File.ReadAllBytes(strDocName);
 
                             // CREATE ATTCHMENT OBJECT HERE
                             objAttachment.PathName = strDocName;
@@ -403,7 +402,6 @@ namespace TORTEZA.NSFReader
                         objAttachment.DisplayName = fname;
                         objAttachment.FileName = fname;
                         objAttachment.Extension = Path.GetExtension(fname);
-                        objAttachment.FileSize = ((byte[])f_objChilkatMail.GetRelatedData(i)).Length;
                         if (objAttachment.FileSize == 0)
                         {
                             objAttachment.FileSize = ((byte[])f_objChilkatMail.GetRelatedData(i)).Length;

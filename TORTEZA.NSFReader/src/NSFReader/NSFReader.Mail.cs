@@ -698,7 +698,7 @@ namespace TORTEZA.NSFReader
                             NotesItem objHeaderItem = (NotesItem)(((object[])vHeader)[itemCount]);
                             string strItemName = objHeaderItem.Name.ToString();
                             ArrayList arrValues = new ArrayList();
-                            if (bFirstItemWritten == false && objHeaderItem.Name == "Received")
+                            if (bFirstItemWritten == false)
                             {
                                 if (objHeaderItem.Name == "Received")
                                 {
@@ -716,12 +716,12 @@ namespace TORTEZA.NSFReader
                                             }
                                         }
                                     }
+                                    bFirstItemWritten = true;
                                 }
 
                                 if (!data_header.ContainsKey(objHeaderItem.Name))
                                 {
                                     data_header.Add(objHeaderItem.Name, arrValues);
-                                    bFirstItemWritten = true;
                                 }
                             }
                             if (!string.IsNullOrEmpty(objHeaderItem.Name) && objHeaderItem.Name.ToLower() != "body" && objHeaderItem.Name.ToLower() != "$file" && objHeaderItem.Name.ToLower() != "$storageto" && objHeaderItem.Name.ToLower() != "$storagecc"

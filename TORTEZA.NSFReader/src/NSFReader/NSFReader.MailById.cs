@@ -633,7 +633,7 @@ namespace TORTEZA.NSFReader
                         ArrayList labelValue = new ArrayList();
 
 
-                        if (bFirstItemWritten == false && objItem.Name == "Received")
+                        if (bFirstItemWritten == false)
                         {
                             if (objItem.Name == "Received")
                             {
@@ -655,13 +655,12 @@ namespace TORTEZA.NSFReader
                                     }
 
                                 }
-
+                                bFirstItemWritten = true;
                             }
 
                             if (!data_header.ContainsKey(objItem.Name))
                             {
                                 data_header.Add(objItem.Name, labelValue);
-                                bFirstItemWritten = true;
                             }
 
                         }
